@@ -1,0 +1,99 @@
+// Stand-in for the framework's client manager: the one object the start makes, shared by the pages
+// and the clients (ClientManager.Instance), with the settings, the configuration, the command line,
+// the mediator and the global objects.
+using System;
+using System.Collections.Generic;
+using CxHDAudioAPILib;
+using SmartAudio.Core.Client;
+using SmartAudio.Core.Interfaces;
+using SmartAudio.Core.Mediator;
+
+namespace SmartAudio.Core.Interfaces
+{
+    public interface IClientManager
+    {
+        CxHDAudioFactory AudioFactory { get; }
+        SmartAudioSettings Settings { get; }
+        Configuration Configuration { get; }
+        CommandLine CmdLine { get; }
+        MessageMediator Mediator { get; }
+        IDictionary<string, object> GlobalObjects { get; }
+        AudioJackEnumerator AudioJackEnumerator { get; set; }
+        void RegisterGlobalObject(string name, object value, bool replace);
+        void RegisterModule(AudioClient module);
+        bool RestoreToDefaults();
+    }
+}
+
+namespace SmartAudio.Core
+{
+    public class ClientManager : IClientManager
+    {
+        private readonly List<AudioClient> _modules = new List<AudioClient>();
+        private readonly Dictionary<string, object> _globalObjects = new Dictionary<string, object>();
+
+        /// <summary>The client manager the start made; made anew, it takes the place of the last one.</summary>
+        public static ClientManager Instance { get; private set; }
+
+        public ClientManager(CxHDAudioFactory audioFactory, params string[] commandLine)
+        {
+            AudioFactory = audioFactory;
+            CmdLine = new CommandLine(commandLine);
+            Instance = this;
+        }
+
+        public CxHDAudioFactory AudioFactory { get; }
+        public SmartAudioSettings Settings { get; } = new SmartAudioSettings();
+        public Configuration Configuration { get; } = new Configuration();
+        public CommandLine CmdLine { get; }
+        public MessageMediator Mediator { get; } = new MessageMediator();
+        public IDictionary<string, object> GlobalObjects { get { return _globalObjects; } }
+        public AudioJackEnumerator AudioJackEnumerator { get; set; }
+
+        public void RegisterGlobalObject(string name, object value, bool replace)
+        {
+            if (replace || !_globalObjects.ContainsKey(name))
+                _globalObjects[name] = value;
+        }
+
+        /// <summary>Keeps a client module so that restoring the defaults reaches it.</summary>
+        public void RegisterModule(AudioClient module)
+        {
+            if (!_modules.Contains(module))
+                _modules.Add(module);
+        }
+
+        /// <summary>Restores each module's defaults, in the order they were registered; false when any module fails.</summary>
+        public bool RestoreToDefaults()
+        {
+            bool restored = true;
+            foreach (AudioClient module in _modules.ToArray())
+                restored &= module.OnRestoreToDefaults(Settings);
+            return restored;
+        }
+    }
+
+    /// <summary>The user's settings.</summary>
+    public class SmartAudioSettings
+    {
+        public string SelectedLocale { get; set; } = "";
+        public bool SpeakerSpreading { get; set; }
+    }
+
+    /// <summary>The product configuration: branding and feature switches.</summary>
+    public class Configuration
+    {
+    }
+
+    /// <summary>The program's command line.</summary>
+    public class CommandLine
+    {
+        public CommandLine(string[] args)
+        {
+            Arguments = args ?? new string[0];
+        }
+
+        public string[] Arguments { get; }
+        public bool IsDemoMode { get { return Array.Exists(Arguments, a => a.Equals("/demo", StringComparison.OrdinalIgnoreCase)); } }
+    }
+}

@@ -1,0 +1,66 @@
+// Stand-in for the framework's mediator: colleagues register for a message and are called, in the
+// order they registered, when it is sent.
+using System;
+using System.Collections.Generic;
+
+namespace SmartAudio.Core.Mediator
+{
+    public enum Messages
+    {
+        APO1ControllerChanged, AUDIO_ENDPOINT_CHANGED, ActiveAudioDeviceId, AudioCaptureCaptureRestoreDefaultsByStream,
+        AudioEndPointsChanged, AudioEnhancementsEnabled, CaptureEndpointsEnumerated, CaptureMuteUpdate, CaptureVolumeUpdate,
+        ChangeSelectedTab, CommEndpointUpdate, DefaultEndpointChanged, DefaultEndpointUpdate, DefaultPlaybackMute,
+        DefaultPlaybackVolumesRetrieved, DisableAll, EQPresetChange, EQProfilesUpdate, EndpointChange,
+        EndpointCommCheckBoxDisable, EndpointDefaultCheckBoxDisable, EqPreset, EqReset, Event_OverrideCurrentLocaleSet,
+        Event_PopUp_DialogUpdate, HeadphoneStateChanged, JackPluggedIn, JackPluggedOut, LanguageChange, LanguageChanged,
+        LanguageUpdated, MainWindowChangeLanguage, MasterAdjustMute, MasterAdjustVolume, MasterCaptureMuteChange,
+        MasterMuteChange, MasterVolumeDown, MasterVolumeUp, ModeChanged, MuteAll, MuteUpdate,
+        NewCaptureEndpointsMasterVolume, NewCaptureMasterMute, NewPlaybackEndpointsMasterVolume, NewPlaybackMasterMute,
+        NoiseCancelCapture, NotifyHeadphoneType, NotifySrChanged, ReInitAudioEndPointClientEnumerator,
+        RefreshMasterVolumeSlider, RefreshMixerEndpoint, RefreshMute, RefreshRecordingControls,
+        RefreshStreamModeSonicmaster, RenderEndpoints, ResetDefaults, ResetSliders, ResizeOnRefreshEndpoints,
+        RestoreDefaults, RoomCorrection, SPEAKER_CONFIG_CHANGED, SPEAKER_ENH_TEST_TONE, SetCaptureMasterMute,
+        SetFriendly, SetGlobalMuteCaptureStatus, SetGlobalMutePlaybackStatus, SetMasterMute, SetPlaybackMasterMute,
+        ShowTrayMessage, SliderUpdate, UpdateCaptureSlider, UpdateClickThroughButton, UpdateEqDropDown,
+        UpdatePlaybackSlider, UserChange, UserChangedSlider, VolumeUpdate
+    }
+
+    public class MessageMediator
+    {
+        private readonly Dictionary<Messages, List<Action<object>>> _colleagues = new Dictionary<Messages, List<Action<object>>>();
+
+        public void Register(Messages message, Action<object> callback)
+        {
+            lock (_colleagues)
+            {
+                if (!_colleagues.TryGetValue(message, out var list))
+                    _colleagues[message] = list = new List<Action<object>>();
+                list.Add(callback);
+            }
+        }
+
+        public void UnregisterAll(Messages message)
+        {
+            lock (_colleagues)
+                _colleagues.Remove(message);
+        }
+
+        public void NotifyColleagues(Messages message)
+        {
+            NotifyColleagues(message, null);
+        }
+
+        public void NotifyColleagues(Messages message, object args)
+        {
+            Action<object>[] callbacks;
+            lock (_colleagues)
+            {
+                if (!_colleagues.TryGetValue(message, out var list))
+                    return;
+                callbacks = list.ToArray();
+            }
+            foreach (var callback in callbacks)
+                callback(args);
+        }
+    }
+}

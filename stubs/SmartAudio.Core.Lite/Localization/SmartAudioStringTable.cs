@@ -1,0 +1,16 @@
+// Stand-in for the framework's string tables: a program registers its table with the framework.
+using System.Collections.Generic;
+
+namespace SmartAudio.Localization
+{
+    public class SmartAudioStringTable
+    {
+        private static readonly List<SmartAudioStringTable> _tables = new List<SmartAudioStringTable>();
+
+        public static void RegisterStringTable(SmartAudioStringTable table)
+        {
+            if (!_tables.Contains(table))
+                _tables.Add(table);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// Namespaces of the framework that the program imports but from which nothing it uses here comes:
+// each holds only this marker, so that the program's using directives compile.
+namespace SmartAudio.Core.Data { internal static class NamespaceMarker { } }
+namespace SmartAudio.Core.Services { internal static class NamespaceMarker { } }
+namespace SmartAudio.Core.Internal { internal static class NamespaceMarker { } }
+namespace SmartAudio.Core.Client.AdvancedSettings { internal static class NamespaceMarker { } }
+namespace SmartAudio.Presentation { internal static class NamespaceMarker { } }
