@@ -5,3 +5,5 @@ namespace SmartAudio.Core.Services { internal static class NamespaceMarker { } }
 namespace SmartAudio.Core.Internal { internal static class NamespaceMarker { } }
 namespace SmartAudio.Core.Client.AdvancedSettings { internal static class NamespaceMarker { } }
 namespace SmartAudio.Presentation { internal static class NamespaceMarker { } }
+namespace SmartAudio.Core.Controls { internal static class NamespaceMarker { } }
+namespace SmartAudio.Core.Handlers { internal static class NamespaceMarker { } }

@@ -31,7 +31,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
             {
                 InitializeComponent();
 
-                DisplayName = global::SmartAudio.AlreTra.Client.HpLocalizableStrings.NamedStrings.Volume;
+                DisplayName = global::SmartAudio.AlreTra.HpLocalizableStrings.NamedStrings.Volume;
             }
             catch (Exception ex)
             {

@@ -187,7 +187,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                         allEndpointsMuted = muteall,
                         isInitialized = false
                     };
-                    _mixerPageClient.ClientManager.Mediator.NotifyColleagues(Messages.MasterAdjustMute, muteall1);
+                    _mixerPageClient.ClientManager.Mediator.NotifyColleagues(Messages.NewPlaybackEndpointsMasterVolume, muteall1);
                 }
                 // The master slider is a child of the container, so when it was added this never
                 // reports an empty list.

@@ -46,6 +46,7 @@ namespace SmartAudio.Core
         public SmartAudioSettings Settings { get; } = new SmartAudioSettings();
         public Configuration Configuration { get; } = new Configuration();
         public CommandLine CmdLine { get; }
+        public LedUtil LedUtil { get; } = new LedUtil();
         public MessageMediator Mediator { get; } = new MessageMediator();
         public IDictionary<string, object> GlobalObjects { get { return _globalObjects; } }
         public AudioJackEnumerator AudioJackEnumerator { get; set; }
@@ -80,9 +81,39 @@ namespace SmartAudio.Core
         public bool SpeakerSpreading { get; set; }
     }
 
-    /// <summary>The product configuration: branding and feature switches.</summary>
+    /// <summary>The product configuration: branding and feature switches, as this product sets them.</summary>
     public class Configuration
     {
+        public bool DisplayHorizontalMixerPage { get; set; }
+        public bool UseAlternateSkinImages { get; set; }
+        public bool RestoreDefaultVolumeOnEndpoints { get; set; } = true;
+        public bool EnableMixerPageMasterSliders { get; set; } = true;
+        public bool HardCodedEndpointNames { get; set; }
+        public bool ShowLongEndpointNames { get; set; } = true;
+        public bool ShowMixerPageBoost { get; set; } = true;
+        public bool EnableHPLimiterMessage { get; set; } = true;
+        public bool ShowAudioSmartSpeakerFeature { get; set; } = true;
+        public bool MonitorHardwarePlaybackMuteButton { get; set; } = true;
+        public bool MonitorHardwareCaptureMuteButton { get; set; } = true;
+    }
+
+    /// <summary>The mute LEDs of the machine, one for playback and one for capture.</summary>
+    public class LedUtil
+    {
+        private bool _playback, _capture;
+
+        public bool GetLEDStatus(bool isPlayback)
+        {
+            return isPlayback ? _playback : _capture;
+        }
+
+        public void SetLEDStatus(bool isPlayback, bool on)
+        {
+            if (isPlayback)
+                _playback = on;
+            else
+                _capture = on;
+        }
     }
 
     /// <summary>The program's command line.</summary>

@@ -1,11 +1,14 @@
 // Stand-in for the framework's endpoint clients: one client per driver endpoint, the enumerator of
-// the render and capture endpoints, and the microphone boost of a capture endpoint.
+// the render and capture endpoints, the microphone boost of a capture endpoint and the mixer
+// defaults.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using CxHDAudioAPILib;
+using Microsoft.Win32;
 using SmartAudio.Core.Client;
 using SmartAudio.Core.Interfaces;
+using SmartAudio.Core.WinSDKHelpers;
 
 namespace SmartAudio.Core.Interfaces
 {
@@ -18,6 +21,15 @@ namespace SmartAudio.Core.Interfaces
     public delegate void DeviceEnabledHandler(AudioEndPointClient endPoint);
     public delegate void DeviceDisabledHandler(AudioEndPointClient endPoint);
     public delegate void RefreshEndpointsHandler(string pwstrDeviceId, NewEndPointChange newState);
+    public delegate void VolumeChangedHandler(double newValue, string context);
+    public delegate void MutedHandler(int bValue, string context);
+    public delegate void MasterVolumeControlChangedHandler(CxHDMasterVolumeControl masterVolumeControl);
+}
+
+namespace SmartAudio.Core.CxHDAudioAPIHandlers
+{
+    public delegate void MuteChangeHandler();
+    public delegate void VolumeChangeHandler();
 }
 
 namespace SmartAudio.Core.Client
@@ -38,14 +50,50 @@ namespace SmartAudio.Core.Client
         public CxHDAudioEndPoint EndPoint { get; }
         public string FriendlyName { get { return EndPoint.FriendlyName; } }
         public string DisplayName { get { return EndPoint.FriendlyName; } }
+        public string DisplayNameAlternate { get { return EndPoint.ShortName; } }
         public bool IsRenderDevice { get { return EndPoint.IsRender; } }
+        public bool IsRenderEndPoint { get { return EndPoint.IsRender; } }
+        public bool IsPlaybackEndPoint { get { return EndPoint.IsRender; } }
         public bool IsCaptureDevice { get { return !EndPoint.IsRender; } }
-        public bool IsHeadphone { get { return EndPoint.IsRender && EndPoint.IsExternal; } }
+        public bool IsHeadphone { get { return EndPoint.Kind == CxEndPointKind.Headphones; } }
+        public bool IsMicrophoneEndPoint { get { return EndPoint.Kind == CxEndPointKind.Microphone || EndPoint.Kind == CxEndPointKind.ExternalMicrophone; } }
+        public bool IsLineInEndPoint { get { return EndPoint.Kind == CxEndPointKind.LineIn; } }
+        public bool IsMixerEndPoint { get { return EndPoint.Kind == CxEndPointKind.StereoMix; } }
+        /// <summary>A capture endpoint that the driver's voice processing (SSP) serves: the microphones.</summary>
+        public bool IsSspEndPoint { get { return IsMicrophoneEndPoint; } }
         public bool IsEndPointEnabled { get { return EndPoint.IsEnabled; } }
+        public bool IsPluggedIN { get { return EndPoint.IsPluggedIn; } }
+        /// <summary>True only the first time the program meets the endpoint after an install.</summary>
+        public bool isFirstExist { get; set; }
+        public CxRenderDeviceType RenderDeviceType { get { return IsHeadphone ? CxRenderDeviceType.CxRenderDeviceTypeHeadphone : CxRenderDeviceType.CxRenderDeviceTypeSpeaker; } }
+        public CxHDMasterVolumeControl MasterVolumeControl { get { return EndPoint.MasterVolume; } }
+        public IList<CxHDAudioChannel> AvailableChannels { get { return EndPoint.MasterVolume.Channels; } }
+        public MixerClient mixerClient { get { return new MixerClient(AudioFactory); } }
+
+        public double Volume
+        {
+            get { return EndPoint.MasterVolume.Volume; }
+            set { EndPoint.MasterVolume.Volume = value; }
+        }
+
+        public bool Mute
+        {
+            get { return EndPoint.MasterVolume.Mute; }
+            set { EndPoint.MasterVolume.Mute = value; }
+        }
+
+        /// <summary>Keeps the volume in the registry, where the tray and the next start find it.</summary>
+        public void UpdateVolumeRegistry(double volume)
+        {
+            RegistryUtils.WriteInt32(RegistryHive.CurrentUser, GlobalDefinitions.AppMixerKey, FriendlyName + " Volume", (int)Math.Round(volume));
+        }
 
         public event DeviceFormatChangedHandler OnDeviceFormatChanged;
         public event DeviceEnabledHandler OnEnabledChanged;
         public event DeviceDisabledHandler OnDisabledChanged;
+        public event VolumeChangedHandler OnVolumeChanged;
+        public event MutedHandler OnMuted;
+        public event MasterVolumeControlChangedHandler OnMasterVolumeControlChanged;
 
         private void EndPoint_Changed(CxHDAudioEndPoint endPoint, string what)
         {
@@ -53,6 +101,17 @@ namespace SmartAudio.Core.Client
             {
                 case "Format":
                     OnDeviceFormatChanged?.Invoke(this);
+                    break;
+                case "Volume":
+                    OnVolumeChanged?.Invoke(Volume, FriendlyName);
+                    FirePropertyChanged("Volume");
+                    break;
+                case "Mute":
+                    OnMuted?.Invoke(Mute ? 1 : 0, FriendlyName);
+                    FirePropertyChanged("Mute");
+                    break;
+                case "Boost":
+                    OnMasterVolumeControlChanged?.Invoke(MasterVolumeControl);
                     break;
                 case "Enabled":
                     if (endPoint.IsEnabled)
@@ -65,9 +124,29 @@ namespace SmartAudio.Core.Client
         }
     }
 
-    /// <summary>The clients of the device's render and capture endpoints, made when it is initialized.</summary>
+    /// <summary>The default levels of the endpoints, as percentages.</summary>
+    public class MixerClient
+    {
+        private readonly CxHDAudioFactory _audioFactory;
+
+        public MixerClient(CxHDAudioFactory audioFactory)
+        {
+            _audioFactory = audioFactory;
+        }
+
+        public double GetDefaultVolume(bool isPlayback, bool isHeadphone)
+        {
+            var defaults = _audioFactory.Defaults;
+            return !isPlayback ? defaults.CapturePercent : isHeadphone ? defaults.HeadphonePercent : defaults.PlaybackPercent;
+        }
+    }
+
+    /// <summary>The clients of the device's render and capture endpoints; kept in step with the device.</summary>
     public class AudioEndPointClientEnumerator : AudioClient
     {
+        private readonly List<AudioEndPointClient> _clients = new List<AudioEndPointClient>();
+        private bool _initialized;
+
         public AudioEndPointClientEnumerator(CxHDAudioFactory audioFactory)
             : base("AudioEndPoints", audioFactory)
         {
@@ -75,34 +154,95 @@ namespace SmartAudio.Core.Client
 
         public List<IAudioEndPoint> AvailableRenderEndPoints { get; } = new List<IAudioEndPoint>();
         public List<IAudioEndPoint> AvailableCaptureEndPoints { get; } = new List<IAudioEndPoint>();
+        public int RenderEndpointsEnabled { get { return AvailableRenderEndPoints.Cast<AudioEndPointClient>().Count(e => e.IsEndPointEnabled); } }
+        public int CaptureEndpointsEnabled { get { return AvailableCaptureEndPoints.Cast<AudioEndPointClient>().Count(e => e.IsEndPointEnabled); } }
 
         public event RefreshEndpointsHandler OnRefreshEndpoints;
 
-        /// <summary>Makes a client for each endpoint of the device, then tells the listeners of each one.</summary>
+        /// <summary>Makes a client for each endpoint of the device and follows the device's endpoint changes.</summary>
         public override bool Initialize()
         {
-            AvailableRenderEndPoints.Clear();
-            AvailableCaptureEndPoints.Clear();
-            foreach (CxHDAudioEndPoint endPoint in AudioFactory.EndPoints)
-                (endPoint.IsRender ? AvailableRenderEndPoints : AvailableCaptureEndPoints).Add(new AudioEndPointClient(endPoint, AudioFactory, false));
-            foreach (CxHDAudioEndPoint endPoint in AudioFactory.EndPoints)
-                OnRefreshEndpoints?.Invoke(endPoint.FriendlyName, NewEndPointChange.NewEndPointAdded);
+            if (!_initialized)
+            {
+                _initialized = true;
+                AudioFactory.OnEndPointChange += (endPoint, change) => Refresh(endPoint.FriendlyName, change);
+            }
+            Refresh(null, NewEndPointChange.NewEndPointAdded);
             return true;
+        }
+
+        private void Refresh(string deviceId, NewEndPointChange change)
+        {
+            _clients.RemoveAll(c => !AudioFactory.EndPoints.Contains(c.EndPoint));
+            foreach (CxHDAudioEndPoint endPoint in AudioFactory.EndPoints)
+                if (!_clients.Any(c => c.EndPoint == endPoint))
+                    _clients.Add(new AudioEndPointClient(endPoint, AudioFactory, false));
+            AvailableRenderEndPoints.Clear();
+            AvailableRenderEndPoints.AddRange(_clients.Where(c => c.IsRenderDevice));
+            AvailableCaptureEndPoints.Clear();
+            AvailableCaptureEndPoints.AddRange(_clients.Where(c => c.IsCaptureDevice));
+            OnRefreshEndpoints?.Invoke(deviceId, change);
+        }
+    }
+
+    /// <summary>The mixer's default levels, read from the driver.</summary>
+    public class RestoreDefaultsClient
+    {
+        private readonly CxHDAudioFactory _audioFactory;
+
+        public RestoreDefaultsClient(CxHDAudioFactory audioFactory)
+        {
+            _audioFactory = audioFactory;
+        }
+
+        /// <summary>The default boost, in boost steps.</summary>
+        public static double DefGainSettings { get; private set; }
+
+        public double InitialWaveOutMixCapturePos { get; private set; }
+        public double InitialLineInCapturePos { get; private set; }
+        public double InitialMicCapturePos { get; private set; }
+        public double InitialHeadphonePos { get; private set; }
+        public double InitialMasterPlaybackPos { get; private set; }
+        public int DefAudioSmartSetting { get; private set; }
+
+        public void GetMixerDefaults()
+        {
+            var defaults = _audioFactory.Defaults;
+            InitialWaveOutMixCapturePos = defaults.WaveOutMixCaptureDb;
+            InitialLineInCapturePos = defaults.LineInCaptureDb;
+            InitialMicCapturePos = defaults.MicCaptureDb;
+            InitialHeadphonePos = defaults.HeadphoneDb;
+            InitialMasterPlaybackPos = defaults.MasterPlaybackDb;
+            DefAudioSmartSetting = defaults.AudioSmartSetting;
+            DefGainSettings = defaults.GainSteps;
         }
     }
 }
 
 namespace SmartAudio.Core.Audio.Endpoints
 {
-    /// <summary>The boost of a capture endpoint.</summary>
+    /// <summary>The boost of a capture endpoint, in dB.</summary>
     public class MicrophoneBoost : AudioClient
     {
-        private readonly AudioEndPointClient _parent;
+        private readonly CxHDMasterVolumeControl _control;
 
         public MicrophoneBoost(AudioEndPointClient parent, CxHDAudioEndPoint endPoint, CxHDAudioFactory audioFactory, bool usbMicSupport)
             : base(endPoint.FriendlyName, audioFactory)
         {
-            _parent = parent;
+            _control = endPoint.MasterVolume;
+        }
+
+        public double BoostMax { get { return _control.BoostMax; } }
+        public double BoostStep { get { return _control.BoostStep; } }
+
+        public double Boost
+        {
+            get { return _control.Boost; }
+            set
+            {
+                _control.Boost = value;
+                FirePropertyChanged("Boost");
+            }
         }
     }
 }

@@ -55,12 +55,14 @@ namespace SmartAudio.Core.Mediator
             Action<object>[] callbacks;
             lock (_colleagues)
             {
-                if (!_colleagues.TryGetValue(message, out var list))
-                    return;
-                callbacks = list.ToArray();
+                callbacks = _colleagues.TryGetValue(message, out var list) ? list.ToArray() : new Action<object>[0];
             }
             foreach (var callback in callbacks)
                 callback(args);
+            MessageSent?.Invoke(message, args);
         }
+
+        /// <summary>Raised after the colleagues of a message were called: the framework's own parts act on it here.</summary>
+        public event Action<Messages, object> MessageSent;
     }
 }

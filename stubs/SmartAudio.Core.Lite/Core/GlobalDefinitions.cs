@@ -1,0 +1,52 @@
+// Stand-in for the framework's global definitions: Win32 calls, registry names, shared flags and
+// the types the pages exchange through the mediator.
+using System;
+using System.Globalization;
+using System.Runtime.InteropServices;
+
+namespace SmartAudio.Core
+{
+    public static class GlobalDefinitions
+    {
+        public const int WmNclbuttondown = 0xA1;
+        public const int HtCaption = 2;
+
+        public const string AppMixerKey = @"SOFTWARE\SmartAudio\Mixer";
+        public const string AppMicTrayKey = @"SOFTWARE\SmartAudio\MicTray";
+        public const string MutePlaybackRegValue = "MutePlayback";
+        public const string MuteCaptureRegValue = "MuteCapture";
+        public const string GlobalMutePlaybackRegValue = "GlobalMutePlayback";
+        public const string GlobalMuteCaptureRegValue = "GlobalMuteCapture";
+        public const string GlobalMuteStatusPlaybackRegValue = "GlobalMuteStatusPlayback";
+        public const string GlobalMuteStatusCaptureRegValue = "GlobalMuteStatusCapture";
+
+        /// <summary>The headphone volume, in percent, above which the user is asked.</summary>
+        public static uint HeadphoneLimitThreshold = 60;
+        /// <summary>Whether the codec is an I2S one (with AudioSmart speakers); this machine's is not.</summary>
+        public static bool IsI2SCodecEnabled = false;
+        /// <summary>Set while a streaming mode change keeps the endpoints muted.</summary>
+        public static bool StreamModeGlobalMuteStatusPlayback = false;
+        public static bool StreamModeGlobalMuteStatusCapture = false;
+
+        public static bool IsJapanese { get { return CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "ja"; } }
+        public static bool IsChinese { get { return CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "zh"; } }
+
+        [DllImport("user32.dll")]
+        public static extern bool ReleaseCapture();
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr SendMessage(IntPtr hWnd, uint msg, uint wParam, int lParam);
+
+        /// <summary>A master slider's state, as the mixer's panels pass it to each other.</summary>
+        public class MasterVolumeMute
+        {
+            public double volume;
+            public double changeLength;
+            public bool allEndpointsMuted;
+            public bool isInitialized;
+        }
+
+        /// <summary>The streams whose defaults a restore covers.</summary>
+        public enum RestoreDefaultsByStream { Both, Playback, Recording }
+    }
+}
