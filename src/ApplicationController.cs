@@ -13,7 +13,6 @@ using SmartAudio.AlreTra.Client.AdvancedSettings;
 using System.Windows;
 using SmartAudio.AlreTra.Client.JackHandling;
 using SmartAudio.AlreTra.Core.Resources.Themes.Templates;
-using SmartAudio.AlreTra.Handler;
 using SmartAudio.AlreTra.Client.Popup;
 
 namespace SmartAudio.AlreTra
@@ -150,7 +149,9 @@ namespace SmartAudio.AlreTra
             _jackEnumeratorHandler.Connect(_jackEnumerator);
 
             //default eq profile
-            new SaveEqProfile();
+            var defaultEqProfile = new SaveEqProfile();
+            _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.PresetDialog = defaultEqProfile;
+            _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.PresetCallback = defaultEqProfile.SetProfileSettings;
 
             // The localized endpoint culture is stored first, so the refresh that follows uses the
             // current UI culture.

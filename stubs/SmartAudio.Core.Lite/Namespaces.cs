@@ -7,3 +7,8 @@ namespace SmartAudio.Core.Client.AdvancedSettings { internal static class Namesp
 namespace SmartAudio.Presentation { internal static class NamespaceMarker { } }
 namespace SmartAudio.Core.Controls { internal static class NamespaceMarker { } }
 namespace SmartAudio.Core.Handlers { internal static class NamespaceMarker { } }
+namespace SmartAudio.Core.Client.Animators { internal static class NamespaceMarker { } }
+namespace SmartAudio.Core.Audio.Resources { internal static class NamespaceMarker { } }
+namespace SmartAudio.Core.HDAudio { internal static class NamespaceMarker { } }
+namespace SmartAudio.Callario.SADriver.SystemParameters { internal static class NamespaceMarker { } }
+namespace SmartAudio.Core.FirmwareCommWrapper { internal static class NamespaceMarker { } }

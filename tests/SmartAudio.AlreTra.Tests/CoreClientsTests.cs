@@ -81,6 +81,22 @@ namespace SmartAudio.AlreTra.Tests
             Assert.Equal("mixer enhancements equalizer mixer enhancements equalizer recording", restored);
         }
 
+        [Fact]
+        public void ListeningRestoreRunsEveryEnhancementRestoreAndThenTheEqualizer()
+        {
+            var listening = new ListeningExperienceClient(_features, _clientManager);
+            string restored = "";
+            listening.RestoreEnhDefaults = () => restored += "enhancements ";
+            listening.RestoreEnhDefaults += () => restored += "speakers ";
+
+            Assert.False(listening.OnRestoreToDefaults(_clientManager.Settings));
+            Assert.Equal("enhancements speakers ", restored);
+
+            listening.RestoreEqDefaults = () => restored += "equalizer";
+            Assert.True(listening.OnRestoreToDefaults(_clientManager.Settings));
+            Assert.EndsWith("enhancements speakers equalizer", restored);
+        }
+
         [Theory]
         [InlineData("en-US", "Audio Control")]
         [InlineData("zh-TW", "音訊控制項")]

@@ -69,13 +69,11 @@ namespace SmartAudio.AlreTra.Client.JackHandling
         #region Event Handling
 
         /// <summary>
-        /// Losing focus re-asserts topmost and reactivates, so the popup stays in front until
-        /// dismissed or committed.
+        /// Losing focus hides the popup, as its close button does.
         /// </summary>
         private void Window_Deactivated(object sender, EventArgs e)
         {
-            Topmost = true;
-            Activate();
+            Visibility = Visibility.Hidden;
         }
 
         /// <summary>
@@ -157,6 +155,20 @@ namespace SmartAudio.AlreTra.Client.JackHandling
             AudioJackTypeClient.LineINString = HpLocalizableStrings.NamedStrings.JackRetaskLineIN;
             AudioJackTypeClient.LineOutString = HpLocalizableStrings.NamedStrings.JackRetaskLineOut;
             AudioJackTypeClient.EmptyString = HpLocalizableStrings.NamedStrings.JackRetaskEmpty;
+        }
+
+        /// <summary>
+        /// Shows the pop-up for the jack the client names, with that jack's type choices. It runs
+        /// on the window's thread, because the client is told of jacks on the driver's.
+        /// </summary>
+        private void _audioJackPopupClient_OnShowJackPopupHandler(IAudioJackInformation audioJackInfo, CxJackPluginStatus newStatus)
+        {
+            Dispatcher.Invoke(new Action(() =>
+            {
+                _audioJackInfo = audioJackInfo;
+                Visibility = Visibility.Visible;
+                UpdateDataContext(audioJackInfo);
+            }));
         }
 
         private void _audioJackPopupClient_OnDismissPopupHandler(IAudioJackInformation audioJackInfo, CxJackPluginStatus newStatus)
@@ -249,7 +261,7 @@ namespace SmartAudio.AlreTra.Client.JackHandling
 
                 // Only a changed selection triggers retasking, so the wait cursor and the selector
                 // write happen just when the jack type actually changes.
-                if (audioJackTypeSelector.SelectedItem.CompareTo(_jackRetaskingTypes.SelectedItem as string) != 0)
+                if (audioJackTypeSelector?.SelectedItem?.CompareTo(_jackRetaskingTypes.SelectedItem as string) != 0)
                 {
                     Application.Current.MainWindow.Cursor = Cursors.Wait;
                     if (audioJackTypeSelector != null)

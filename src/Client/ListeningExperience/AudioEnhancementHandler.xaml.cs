@@ -23,6 +23,7 @@ using SmartAudio.SoundResearch.Client.AudioEnhancement;
 using OpModes = SmartAudio.Core.Client.AudioEnhancement.OpModes;
 using Endpoint = SmartAudio.Core.Client.AudioEnhancement.Endpoint;
 using OutputModeValues = SmartAudio.Core.GlobalDefinitions.OutputModeValues;
+using Mediator = SmartAudio.Core.Mediator;
 
 namespace SmartAudio.AlreTra.Client.ListeningExperience
 {
@@ -378,11 +379,11 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 mode = _enhancementClient._audioEnhancement.ChangeOperatingMode(mode);
             }
 
-            // All four bindings are set here even for DTS, which binds only three sliders.
+            // Band 7 exists only for SoundResearch, which binds four sliders.
             _enhancementClient._sliderBindings._band1Binding.AlternateColor = 2;
             _enhancementClient._sliderBindings._band3Binding.AlternateColor = 2;
             _enhancementClient._sliderBindings._band5Binding.AlternateColor = 2;
-            _enhancementClient._sliderBindings._band7Binding.AlternateColor = 2;
+            _enhancementClient._sliderBindings._band7Binding?.AlternateColor = 2;
 
             // Bind to the new sliders
             if (EnhancementPlugin.PluginType == EnhancementPlugin.EnhancementType.DTS)
@@ -564,7 +565,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                                         {
                                             if (isHeadphone)
                                             {
-                                                name = Resources.SA_CHeadPhones;
+                                                name = Localization.Properties.Resources.SA_CHeadPhones;
                                             }
                                         }
                                     }

@@ -293,7 +293,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                     DTSClient.Singleton._cntlEnum2.GetControlFromName(_controlName).Value = (int)value;
 
                     // i am writing to registry my direct numerical values of eq slider values for my own private access
-                    DtsEqualizerClient.WriteSliderRegKey(value, _band, DTSClient.Singleton._intelDspApo == null);
+                    DtsEqualizerClient.WriteSliderRegKey(value, _band, AudioEnhancement._isHeadphone);
 
 					// for intel.  intel needs to use a control name.
 					// intel is using this control name to determine the band number.
@@ -414,7 +414,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 
 					// The registry write is keyed by the headphone flag read at set time, so
 					// presets are stored per output.
-					EQEqualizerClient.WriteSliderRegKey(value, _band, AudioEnhancement._isHeadphone);
+					DtsEqualizerClient.WriteSliderRegKey(value, _band, AudioEnhancement._isHeadphone);
 				}
 
 				catch (Exception exception)

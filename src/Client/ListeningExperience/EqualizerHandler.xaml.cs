@@ -68,26 +68,26 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 
                 // Any non-empty band list is assumed to hold at least ten bands, indexes 0 to 9,
                 // one per slider.
-                if (_listeningExperienceClient.CnxtRenderClient._CnxtEqualizerClient.ExistingBands.Count > 0)
+                if (_listeningExperienceClient.GalmerexRenderClient._CnxtEqualizerClient.ExistingBands.Count > 0)
                 {
                     for(i = 0; i <= 9; i++)
                     {
-                        _listeningExperienceClient.CnxtRenderClient._CnxtEqualizerClient.ExistingBands[i].AlternateColor = 0;
+                        _listeningExperienceClient.GalmerexRenderClient._CnxtEqualizerClient.ExistingBands[i].AlternateColor = 0;
                     }
-                    _BandGain1.DataContext = _listeningExperienceClient.CnxtRenderClient._CnxtEqualizerClient.ExistingBands[0];
-                    _BandGain2.DataContext = _listeningExperienceClient.CnxtRenderClient._CnxtEqualizerClient.ExistingBands[1];
-                    _BandGain3.DataContext = _listeningExperienceClient.CnxtRenderClient._CnxtEqualizerClient.ExistingBands[2];
-                    _BandGain4.DataContext = _listeningExperienceClient.CnxtRenderClient._CnxtEqualizerClient.ExistingBands[3];
-                    _BandGain5.DataContext = _listeningExperienceClient.CnxtRenderClient._CnxtEqualizerClient.ExistingBands[4];
-                    _BandGain6.DataContext = _listeningExperienceClient.CnxtRenderClient._CnxtEqualizerClient.ExistingBands[5];
-                    _BandGain7.DataContext = _listeningExperienceClient.CnxtRenderClient._CnxtEqualizerClient.ExistingBands[6];
-                    _BandGain8.DataContext = _listeningExperienceClient.CnxtRenderClient._CnxtEqualizerClient.ExistingBands[7];
-                    _BandGain9.DataContext = _listeningExperienceClient.CnxtRenderClient._CnxtEqualizerClient.ExistingBands[8];
-                    _BandGain10.DataContext = _listeningExperienceClient.CnxtRenderClient._CnxtEqualizerClient.ExistingBands[9];
+                    _BandGain1.DataContext = _listeningExperienceClient.GalmerexRenderClient._CnxtEqualizerClient.ExistingBands[0];
+                    _BandGain2.DataContext = _listeningExperienceClient.GalmerexRenderClient._CnxtEqualizerClient.ExistingBands[1];
+                    _BandGain3.DataContext = _listeningExperienceClient.GalmerexRenderClient._CnxtEqualizerClient.ExistingBands[2];
+                    _BandGain4.DataContext = _listeningExperienceClient.GalmerexRenderClient._CnxtEqualizerClient.ExistingBands[3];
+                    _BandGain5.DataContext = _listeningExperienceClient.GalmerexRenderClient._CnxtEqualizerClient.ExistingBands[4];
+                    _BandGain6.DataContext = _listeningExperienceClient.GalmerexRenderClient._CnxtEqualizerClient.ExistingBands[5];
+                    _BandGain7.DataContext = _listeningExperienceClient.GalmerexRenderClient._CnxtEqualizerClient.ExistingBands[6];
+                    _BandGain8.DataContext = _listeningExperienceClient.GalmerexRenderClient._CnxtEqualizerClient.ExistingBands[7];
+                    _BandGain9.DataContext = _listeningExperienceClient.GalmerexRenderClient._CnxtEqualizerClient.ExistingBands[8];
+                    _BandGain10.DataContext = _listeningExperienceClient.GalmerexRenderClient._CnxtEqualizerClient.ExistingBands[9];
                 }
 
                 this._equalizerText.DataContext = this._listeningExperienceClient;
-                this.comboProfiles.DataContext = _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector;
+                this.comboProfiles.DataContext = _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector;
 
                 // Deferred to idle so the combo is filled after the bindings above settle; until
                 // then the guard stays null and slider or selection events are ignored.
@@ -180,7 +180,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             bool isHasCustom = false;
             int selectIndex = -1;
             this.comboProfiles.Items.Clear();
-            foreach (var eqMap in _listeningExperienceClient.CnxtRenderClient._EQProfileMap)
+            foreach (var eqMap in _listeningExperienceClient.GalmerexRenderClient._EQProfileMap)
             {
                 if (eqMap.Value == this._idCustom)
                     isHasCustom = true;
@@ -189,13 +189,13 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 if (eqMap.Value != 14 && eqMap.Value != 15)
                 {
                     this.comboProfiles.Items.Add(eqMap.Key);
-                    if (this._listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.CurrentEQProfileID() == eqMap.Value)
+                    if (this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.CurrentEQProfileID() == eqMap.Value)
                         selectIndex = this.comboProfiles.Items.Count - 1;
                 }
             }
             // Current profile ID 200 is handled by switching the combo to Custom rather than
             // selecting by index.
-            if (this._listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.CurrentEQProfileID() == 200)
+            if (this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.CurrentEQProfileID() == 200)
             {
                 this.UserChangedSlider();
             }
@@ -210,11 +210,11 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             if (!isHasCustom)
             {
                 var customName = this.ConvertName(this._nameCustom);
-                this._listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.AddItem(customName);
-                this._listeningExperienceClient.CnxtRenderClient._EQProfileMap.Add(customName, (ushort)this._idCustom);
-                this._listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.AddUserItem(customName);
-                this._listeningExperienceClient.CnxtRenderClient._EQUserProfileMap.Add(customName, (ushort)this._idCustom);
-                var b =this._listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.OnEQSaveSettingsEx(this._nameCustom, this._idCustom, false);
+                this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.AddItem(customName);
+                this._listeningExperienceClient.GalmerexRenderClient._EQProfileMap.Add(customName, (ushort)this._idCustom);
+                this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.AddUserItem(customName);
+                this._listeningExperienceClient.GalmerexRenderClient._EQUserProfileMap.Add(customName, (ushort)this._idCustom);
+                var b =this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.OnEQSaveSettingsEx(this._nameCustom, this._idCustom, false);
                 if (b.GetValueOrDefault() & b.HasValue)
                 {
                     this.comboProfiles.Items.Add(customName);
@@ -226,9 +226,9 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
         {
             try
             {
-                this._listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.IsHeadphones = isHeadphones;
+                this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.IsHeadphones = isHeadphones;
                 
-                this.comboProfiles.SelectedItem = this._listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.SelectedItem;
+                this.comboProfiles.SelectedItem = this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.SelectedItem;
             }
             catch (Exception ex)
             {
@@ -243,7 +243,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             // user edits.
             this.comboPresetChanging = true;
             this.SaveCustom(true, false);
-            this._listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.RefreshBandValue();
+            this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.RefreshBandValue();
             this.comboPresetChanging = false;
         }
 
@@ -256,7 +256,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 
                 if (this.comboProfiles.Items.Count > 0)
                 {
-                    this._listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.SelectedItem = (this.comboProfiles.SelectedItem).ToString();
+                    this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.SelectedItem = (this.comboProfiles.SelectedItem).ToString();
                 }
 
                 // Save is offered only on the last combo entry, where the custom preset is
@@ -296,10 +296,10 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 {
                     // The first combo entry serves as the default preset.
                     this.comboProfiles.SelectedItem = (object) this.comboProfiles.Items[0].ToString();
-                    this._listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.SelectedItem = this.comboProfiles.Items[0].ToString();
+                    this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.SelectedItem = this.comboProfiles.Items[0].ToString();
                     // Raised explicitly so bindings refresh even if that item was already
                     // selected.
-                    this._listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.FirePropertyChanged("SelectedItem");
+                    this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.FirePropertyChanged("SelectedItem");
                 }
                 
             }
@@ -315,7 +315,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             // it; the flag is cleared so a second call saves nothing.
             if (this._isCustomProfile || isRestoreDefault)
             {
-                this._listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.OnEQSaveSettingsEx(this._nameCustom, this._idCustom, isEndpointChanged);
+                this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.OnEQSaveSettingsEx(this._nameCustom, this._idCustom, isEndpointChanged);
                 this._isCustomProfile = false;
             }
         }

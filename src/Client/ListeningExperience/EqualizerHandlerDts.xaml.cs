@@ -78,7 +78,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 _dtsPresets = new DtsPresetListClient();
                 SetSliderContext();
                 _equalizerText.DataContext = _listeningExperienceClient;
-                comboProfiles.DataContext = _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector;
+                comboProfiles.DataContext = _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector;
                 // Deferred to ApplicationIdle so the list is built after loading completes; until
                 // then the flag stays null, which keeps selection and slider events inert.
                 Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ApplicationIdle,
@@ -106,10 +106,10 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 if (!comboProfiles.Items.Contains(HpLocalizableStrings.NamedStrings.Custom))
                 {
                     comboProfiles.Items.Add(HpLocalizableStrings.NamedStrings.Custom);
-                    _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.AddItem(HpLocalizableStrings.NamedStrings.Custom);
+                    _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.AddItem(HpLocalizableStrings.NamedStrings.Custom);
                     // Custom is added to the combo, the selector and the id map together, and
                     // every removal drops it from all three so they stay in step.
-                    _listeningExperienceClient.CnxtRenderClient._EQProfileMap.Add(HpLocalizableStrings.NamedStrings.Custom, (ushort)200);
+                    _listeningExperienceClient.GalmerexRenderClient._EQProfileMap.Add(HpLocalizableStrings.NamedStrings.Custom, (ushort)200);
                 }
                 // Set to null around the selection so comboProfiles_SelectionChanged skips it and
                 // does not remove Custom again or reload the sliders.
@@ -176,7 +176,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 // Falls back to the raw name when the localized label is empty.
                 comboProfiles.Items.Add(i18nName != string.Empty ? i18nName : preset.ProfileName);
 
-                if (_listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.CurrentEQProfileID() == preset.ProfileId)
+                if (_listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.CurrentEQProfileID() == preset.ProfileId)
                     index = comboProfiles.Items.Count - 1;
             }
             // When no preset matches the current profile id, the first entry is selected.
@@ -233,10 +233,10 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
         {
             try
             {
-                _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.IsHeadphones = isHeadphones;
+                _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.IsHeadphones = isHeadphones;
                 // The selector's item is converted so that it matches the localized labels used in
                 // the combo; on any failure the first preset is selected.
-                comboProfiles.SelectedItem = ConvertName(_listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.SelectedItem);
+                comboProfiles.SelectedItem = ConvertName(_listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.SelectedItem);
             }
             catch (Exception e)
             {
@@ -254,14 +254,14 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 if (comboProfiles.Items.Contains(HpLocalizableStrings.NamedStrings.Custom))
                 {
                     comboProfiles.Items.Remove(HpLocalizableStrings.NamedStrings.Custom);
-                    _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.RemoveItem(HpLocalizableStrings.NamedStrings.Custom);
-                    _listeningExperienceClient.CnxtRenderClient._EQProfileMap.Remove(HpLocalizableStrings.NamedStrings.Custom);
+                    _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.RemoveItem(HpLocalizableStrings.NamedStrings.Custom);
+                    _listeningExperienceClient.GalmerexRenderClient._EQProfileMap.Remove(HpLocalizableStrings.NamedStrings.Custom);
                 }
                 // While true, slider changes raised by SetVolume are not treated as user edits.
                 comboPresetChanging = true; 
                 if (comboProfiles.Items.Count > 0)
                 {
-                    _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.SelectedItem = comboProfiles.SelectedItem.ToString();
+                    _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.SelectedItem = comboProfiles.SelectedItem.ToString();
                     ClearSliderContext();
                     int index = -1;
                     // The index is found by text, so two presets with the same display name both
@@ -321,28 +321,28 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             {
                 SaveDtsEqProfile saveSettingsDlg = new SaveDtsEqProfile();
                 saveSettingsDlg.Owner = Window.GetWindow(this);
-                _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.PresetDialog = saveSettingsDlg;
-                _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.PresetCallback = saveSettingsDlg.SetProfileSettings;
+                _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.PresetDialog = saveSettingsDlg;
+                _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.PresetCallback = saveSettingsDlg.SetProfileSettings;
                 // A nullable result: true adds a new user preset, false updates the current one in
                 // place, and null leaves the list unchanged and keeps Custom.
-                var newPreset = _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.OnEQSaveSettings();
+                var newPreset = _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.OnEQSaveSettings();
                 {
                     if (newPreset != null && (bool)newPreset)
                     {
-                        comboProfiles.Items.Add(_listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.SelectedItem);
+                        comboProfiles.Items.Add(_listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.SelectedItem);
                         // The new preset is read from storage under the next user id, so this must
                         // stay in step with how the selector numbers saved presets.
                         _dtsPresets.AddUserItem();
                     }
                     else
-                        _dtsPresets.UpdateEQ(_listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.CurrentEQProfileID());
+                        _dtsPresets.UpdateEQ(_listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.CurrentEQProfileID());
                     if( newPreset != null)
                     {
-                        comboProfiles.SelectedItem = _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.SelectedItem;
-                        _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.FirePropertyChanged("SelectedItem");
+                        comboProfiles.SelectedItem = _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.SelectedItem;
+                        _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.FirePropertyChanged("SelectedItem");
                         comboProfiles.Items.Remove(HpLocalizableStrings.NamedStrings.Custom);
-                        _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.RemoveItem(HpLocalizableStrings.NamedStrings.Custom);
-                        _listeningExperienceClient.CnxtRenderClient._EQProfileMap.Remove(HpLocalizableStrings.NamedStrings.Custom);
+                        _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.RemoveItem(HpLocalizableStrings.NamedStrings.Custom);
+                        _listeningExperienceClient.GalmerexRenderClient._EQProfileMap.Remove(HpLocalizableStrings.NamedStrings.Custom);
                     }
                 }
             }
@@ -362,8 +362,8 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                     {
                         // Item 0 is the first built-in preset and serves as the default.
                         comboProfiles.SelectedItem = comboProfiles.Items[0].ToString();
-                        _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.SelectedItem = comboProfiles.Items[0].ToString();
-                        _listeningExperienceClient.CnxtRenderClient._CnxtRenderEQProfileSelector.FirePropertyChanged("SelectedItem");
+                        _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.SelectedItem = comboProfiles.Items[0].ToString();
+                        _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.FirePropertyChanged("SelectedItem");
                         SetSliderContext();
                     }
                 }

@@ -10,7 +10,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static SmartAudio.Core.Client.ListeningExperienceClient;
+using static SmartAudio.AlreTra.Client.ListeningExperience.ListeningExperienceClient;
+using GalmerexRenderLocalizableStrings = SmartAudio.Core.Client.CnxtRender.CnxtRenderLocalizableStrings;
 
 namespace SmartAudio.AlreTra.Client.ListeningExperience
 {
@@ -21,7 +22,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
         /// Instance of Listening Experience client needed to communicate with the driver.
         /// </summary>
         private ListeningExperienceClient _listeningExperienceClient;
-        private EQPresetListClient _srPresets;
+        private DtsPresetListClient _srPresets;
 
 
         public EqualizerPlugin _equalizerClient;
@@ -106,7 +107,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 _equalizerClient._sliderBindings._band4Binding.AlternateColor = AlternateColor.Teal;
                 _equalizerClient._sliderBindings._band5Binding.AlternateColor = AlternateColor.Teal;
 
-                _srPresets = new EQPresetListClient();
+                _srPresets = new DtsPresetListClient();
 
                 //init slider bindings
                 SetSliderContext();
@@ -256,46 +257,46 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             // otherwise.
             if (comboProfiles.SelectedIndex != -1 && (!comboProfiles.SelectedItem.ToString().Contains(HpLocalizableStrings.NamedStrings.Custom)))
             {
-                _equalizerClient._audioEqualizer._sliderBand1.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[0]);
-                _equalizerClient._audioEqualizer._sliderBand2.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[1]);
-                _equalizerClient._audioEqualizer._sliderBand3.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[2]);
-                _equalizerClient._audioEqualizer._sliderBand4.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[3]);
-                _equalizerClient._audioEqualizer._sliderBand5.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[4]);
+                _equalizerClient._audioEqualizer._sliderBand1.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[0]);
+                _equalizerClient._audioEqualizer._sliderBand2.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[1]);
+                _equalizerClient._audioEqualizer._sliderBand3.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[2]);
+                _equalizerClient._audioEqualizer._sliderBand4.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[3]);
+                _equalizerClient._audioEqualizer._sliderBand5.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[4]);
                 // Bands 6 to 10 are written only in 10-band configurations. In that case each _Eq
                 // must hold at least 10 gains, or indexing throws.
                 if (ClientManager.Instance.Configuration.EnableISST10Bands)
                 {
-                    _equalizerClient._audioEqualizer._sliderBand6.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[5]);
-                    _equalizerClient._audioEqualizer._sliderBand7.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[6]);
-                    _equalizerClient._audioEqualizer._sliderBand8.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[7]);
-                    _equalizerClient._audioEqualizer._sliderBand9.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[8]);
-                    _equalizerClient._audioEqualizer._sliderBand10.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[9]);
+                    _equalizerClient._audioEqualizer._sliderBand6.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[5]);
+                    _equalizerClient._audioEqualizer._sliderBand7.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[6]);
+                    _equalizerClient._audioEqualizer._sliderBand8.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[7]);
+                    _equalizerClient._audioEqualizer._sliderBand9.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[8]);
+                    _equalizerClient._audioEqualizer._sliderBand10.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[9]);
                 }
             }
             else
             {
-                EQEqualizerClient _curEQ = null;
+                DtsEqualizerClient _curEQ = null;
                 if (AudioEnhancement._isHeadphone)
                 {
-                    _curEQ = new EQEqualizerClient((byte)GalmerexEQPresetMap.EqualizerPreset.Custom2);
+                    _curEQ = new DtsEqualizerClient((byte)GalmerexEQPresetMap.EqualizerPreset.Custom2);
                 }
                 else
                 {
-                    _curEQ = new EQEqualizerClient((byte)GalmerexEQPresetMap.EqualizerPreset.Custom1);
+                    _curEQ = new DtsEqualizerClient((byte)GalmerexEQPresetMap.EqualizerPreset.Custom1);
                 }
                 
-                _equalizerClient._audioEqualizer._sliderBand1.SetVolume(_curEQ._Eq[0]);
-                _equalizerClient._audioEqualizer._sliderBand2.SetVolume(_curEQ._Eq[1]);
-                _equalizerClient._audioEqualizer._sliderBand3.SetVolume(_curEQ._Eq[2]);
-                _equalizerClient._audioEqualizer._sliderBand4.SetVolume(_curEQ._Eq[3]);
-                _equalizerClient._audioEqualizer._sliderBand5.SetVolume(_curEQ._Eq[4]);
+                _equalizerClient._audioEqualizer._sliderBand1.SetVolume(_curEQ._dtsEq[0]);
+                _equalizerClient._audioEqualizer._sliderBand2.SetVolume(_curEQ._dtsEq[1]);
+                _equalizerClient._audioEqualizer._sliderBand3.SetVolume(_curEQ._dtsEq[2]);
+                _equalizerClient._audioEqualizer._sliderBand4.SetVolume(_curEQ._dtsEq[3]);
+                _equalizerClient._audioEqualizer._sliderBand5.SetVolume(_curEQ._dtsEq[4]);
                 if (ClientManager.Instance.Configuration.EnableISST10Bands)
                 {
-                    _equalizerClient._audioEqualizer._sliderBand6.SetVolume(_curEQ._Eq[5]);
-                    _equalizerClient._audioEqualizer._sliderBand7.SetVolume(_curEQ._Eq[6]);
-                    _equalizerClient._audioEqualizer._sliderBand8.SetVolume(_curEQ._Eq[7]);
-                    _equalizerClient._audioEqualizer._sliderBand9.SetVolume(_curEQ._Eq[8]);
-                    _equalizerClient._audioEqualizer._sliderBand10.SetVolume(_curEQ._Eq[9]);
+                    _equalizerClient._audioEqualizer._sliderBand6.SetVolume(_curEQ._dtsEq[5]);
+                    _equalizerClient._audioEqualizer._sliderBand7.SetVolume(_curEQ._dtsEq[6]);
+                    _equalizerClient._audioEqualizer._sliderBand8.SetVolume(_curEQ._dtsEq[7]);
+                    _equalizerClient._audioEqualizer._sliderBand9.SetVolume(_curEQ._dtsEq[8]);
+                    _equalizerClient._audioEqualizer._sliderBand10.SetVolume(_curEQ._dtsEq[9]);
                 }
             }
             SetSliderContext();
@@ -364,18 +365,18 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                         // as built by UpdateEqProfilesDropdown. Custom was removed above, so it
                         // cannot shift the index. The loop result is used only to confirm that the
                         // selected text is present.
-                        _equalizerClient._audioEqualizer._sliderBand1.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[0]);
-                        _equalizerClient._audioEqualizer._sliderBand2.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[1]);
-                        _equalizerClient._audioEqualizer._sliderBand3.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[2]);
-                        _equalizerClient._audioEqualizer._sliderBand4.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[3]);
-                        _equalizerClient._audioEqualizer._sliderBand5.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[4]);
+                        _equalizerClient._audioEqualizer._sliderBand1.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[0]);
+                        _equalizerClient._audioEqualizer._sliderBand2.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[1]);
+                        _equalizerClient._audioEqualizer._sliderBand3.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[2]);
+                        _equalizerClient._audioEqualizer._sliderBand4.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[3]);
+                        _equalizerClient._audioEqualizer._sliderBand5.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[4]);
                         if (ClientManager.Instance.Configuration.EnableISST10Bands)
                         {
-                            _equalizerClient._audioEqualizer._sliderBand6.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[5]);
-                            _equalizerClient._audioEqualizer._sliderBand7.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[6]);
-                            _equalizerClient._audioEqualizer._sliderBand8.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[7]);
-                            _equalizerClient._audioEqualizer._sliderBand9.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[8]);
-                            _equalizerClient._audioEqualizer._sliderBand10.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._Eq[9]);
+                            _equalizerClient._audioEqualizer._sliderBand6.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[5]);
+                            _equalizerClient._audioEqualizer._sliderBand7.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[6]);
+                            _equalizerClient._audioEqualizer._sliderBand8.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[7]);
+                            _equalizerClient._audioEqualizer._sliderBand9.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[8]);
+                            _equalizerClient._audioEqualizer._sliderBand10.SetVolume(_srPresets._presetList[comboProfiles.SelectedIndex]._dtsEq[9]);
                         }
                     }
                     SetSliderContext();
@@ -430,7 +431,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 {
                     // Presets are reloaded before the dropdown is rebuilt, so the new preset
                     // appears in the same order as _presetList.
-                    _srPresets.UpdatePresetList();
+                    _srPresets.AddUserItem();
                     UpdateEqProfilesDropdown();
                 }
             }

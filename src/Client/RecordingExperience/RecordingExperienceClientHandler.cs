@@ -110,7 +110,7 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
 
                 _recordingExperienceClient.ClientManager.Mediator.Register(Messages.APO1ControllerChanged, _ => UpdateRecordingDevice());
 
-                _recordingExperienceClient.ClientManager.Mediator.Register(Messages.AudioCaptureCaptureRestoreDefaultsByStream, param => RestoreDefaultsByStream((int)param));
+                _recordingExperienceClient.ClientManager.Mediator.Register(Messages.RestoreDefaults, param => RestoreDefaultsByStream((int)param));
 
                 // Setting IsChecked here raises NoiseCancel_Checked, so a NoiseCancelCapture
                 // message also reaches the driver when _updateOk is true.
@@ -683,6 +683,11 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
         {
             try
             {
+                if (!_updateOk)
+                {
+                    return;
+                }
+
                 _isSspMultipleVoice = false;
                 if (_recordingExperienceClient != null && _recordingExperienceClient.MICAudioEndPoint != null)
                 {
@@ -708,6 +713,11 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
         {
             try
             {
+                if (!_updateOk)
+                {
+                    return;
+                }
+
                 _isSspMultipleVoice = false;
                 if (_recordingExperienceClient != null && _recordingExperienceClient.MICAudioEndPoint != null)
                 {
@@ -731,6 +741,11 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
         {
             try
             {
+                if (!_updateOk)
+                {
+                    return;
+                }
+
                 _isSspMultipleVoice = false;
                 if (_recordingExperienceClient != null && _recordingExperienceClient.MICAudioEndPoint != null)
                 {

@@ -19,7 +19,10 @@ namespace SmartAudio.Core.Interfaces
         MessageMediator Mediator { get; }
         IDictionary<string, object> GlobalObjects { get; }
         AudioJackEnumerator AudioJackEnumerator { get; set; }
+        ApplicationControllerBase ApplicationController { get; set; }
+        DebugTraceDescriptor DebugTraceDescriptor { get; }
         void RegisterGlobalObject(string name, object value, bool replace);
+        void ActivateMainWindow();
         void RegisterModule(AudioClient module);
         bool RestoreToDefaults();
     }
@@ -50,6 +53,20 @@ namespace SmartAudio.Core
         public MessageMediator Mediator { get; } = new MessageMediator();
         public IDictionary<string, object> GlobalObjects { get { return _globalObjects; } }
         public AudioJackEnumerator AudioJackEnumerator { get; set; }
+        public ApplicationControllerBase ApplicationController { get; set; }
+        /// <summary>Which debug trace of the model to make; none unless set.</summary>
+        public DebugTraceDescriptor DebugTraceDescriptor { get; set; }
+
+        /// <summary>Brings the main window to the front.</summary>
+        public void ActivateMainWindow()
+        {
+            var window = System.Windows.Application.Current?.MainWindow;
+            if (window == null)
+                return;
+            if (window.WindowState == System.Windows.WindowState.Minimized)
+                window.WindowState = System.Windows.WindowState.Normal;
+            window.Activate();
+        }
 
         public void RegisterGlobalObject(string name, object value, bool replace)
         {
@@ -79,11 +96,18 @@ namespace SmartAudio.Core
     {
         public string SelectedLocale { get; set; } = "";
         public bool SpeakerSpreading { get; set; }
+        public bool ShowJackPopup { get; set; } = true;
+        public bool ShowJackPopupBalloon { get; set; } = true;
     }
 
     /// <summary>The product configuration: branding and feature switches, as this product sets them.</summary>
     public class Configuration
     {
+        public string ApplicationTitle { get; set; } = "Audio Controls";
+        public string ApplicationTooltip { get; set; } = "Audio Controls";
+        public string DefaultSkin { get; set; } = "SmartAudio.HP.Default";
+        public bool UseSkinTheme2ForSliders { get; set; }
+        public bool RegistryMonitorForJackSensing { get; set; }
         public bool DisplayHorizontalMixerPage { get; set; }
         public bool UseAlternateSkinImages { get; set; }
         public bool RestoreDefaultVolumeOnEndpoints { get; set; } = true;
@@ -95,6 +119,25 @@ namespace SmartAudio.Core
         public bool ShowAudioSmartSpeakerFeature { get; set; } = true;
         public bool MonitorHardwarePlaybackMuteButton { get; set; } = true;
         public bool MonitorHardwareCaptureMuteButton { get; set; } = true;
+        /// <summary>The machine uses the engines' equalizers (DTS or SoundResearch) instead of the render client's.</summary>
+        public bool IsISST { get; set; } = true;
+        public bool EnableISST10Bands { get; set; }
+        public bool HideEqualizer { get; set; }
+        public bool DisableHeadphoneAudioEnhancements { get; set; }
+        public bool HidePlaybackDropdown { get; set; }
+        public bool ShowSspAsrOption { get; set; } = true;
+        public bool ShowSspVoipOption { get; set; } = true;
+        public bool ShowCallarioBrandingImages { get; set; }
+        public bool HideCaptureDropdown { get; set; }
+    }
+
+    /// <summary>Values the pages share while the program runs.</summary>
+    public static class SmartAudioRTVariables
+    {
+        public static bool PreviousPlaybackEnhancementsValue { get; set; } = true;
+        public static bool RoomCorrectionIsEnabled { get; set; }
+        /// <summary>The voice processing mode (a CxAudioSmartSSPStatus) in use before noise cancellation was turned off.</summary>
+        public static int PreviousNoiseCancelSetting { get; set; } = (int)CxHDAudioAPILib.CxAudioSmartSSPStatus.CX_SMARTSSP_ONLY_MY_VOICE;
     }
 
     /// <summary>The mute LEDs of the machine, one for playback and one for capture.</summary>

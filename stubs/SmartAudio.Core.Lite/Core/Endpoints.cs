@@ -62,6 +62,19 @@ namespace SmartAudio.Core.Client
         /// <summary>A capture endpoint that the driver's voice processing (SSP) serves: the microphones.</summary>
         public bool IsSspEndPoint { get { return IsMicrophoneEndPoint; } }
         public bool IsEndPointEnabled { get { return EndPoint.IsEnabled; } }
+        public CxCaptureDeviceType CaptureDeviceType
+        {
+            get
+            {
+                switch (EndPoint.Kind)
+                {
+                    case CxEndPointKind.ExternalMicrophone: return CxCaptureDeviceType.CX_CAPTURE_EXT_MIC;
+                    case CxEndPointKind.LineIn: return CxCaptureDeviceType.CX_CAPTURE_LINEIN;
+                    case CxEndPointKind.StereoMix: return CxCaptureDeviceType.CX_CAPTURE_STEREO_MIX;
+                    default: return CxCaptureDeviceType.CX_CAPTURE_INTERNAL_MIC;
+                }
+            }
+        }
         public bool IsPluggedIN { get { return EndPoint.IsPluggedIn; } }
         /// <summary>True only the first time the program meets the endpoint after an install.</summary>
         public bool isFirstExist { get; set; }
@@ -141,19 +154,63 @@ namespace SmartAudio.Core.Client
         }
     }
 
-    /// <summary>The clients of the device's render and capture endpoints; kept in step with the device.</summary>
+    /// <summary>
+    /// The clients of the device's render and capture endpoints; kept in step with the device. The
+    /// framework tells the pages when the endpoints change (AudioEndPointsChanged) and when the
+    /// default playback endpoint changes (AUDIO_ENDPOINT_CHANGED, DefaultEndpointChanged,
+    /// EndpointChange).
+    /// </summary>
     public class AudioEndPointClientEnumerator : AudioClient
     {
         private readonly List<AudioEndPointClient> _clients = new List<AudioEndPointClient>();
         private bool _initialized;
+
+        /// <summary>The enumerator that was initialized last: the one of the running program.</summary>
+        private static AudioEndPointClientEnumerator _current;
 
         public AudioEndPointClientEnumerator(CxHDAudioFactory audioFactory)
             : base("AudioEndPoints", audioFactory)
         {
         }
 
+        public static CxHDAudioAudioDirectorMode _playbackMode
+        {
+            get { return _current == null ? CxHDAudioAudioDirectorMode.CxHDAudioAudioDirectorMode_Classic : _current.AudioFactory.AudioDirector.AudioDirectorMode; }
+        }
+
+        public static AudioEndPointClient DefaultRenderEndpoint
+        {
+            get { return _current?.AvailableRenderEndPoints.Cast<AudioEndPointClient>().FirstOrDefault(e => e.EndPoint.DefaultEndPoint); }
+        }
+
+        /// <summary>The playback endpoint of the speakers: the first one that is not a headphone.</summary>
+        public static AudioEndPointClient SpeakerEndpoint
+        {
+            get { return _current?.AvailableRenderEndPoints.Cast<AudioEndPointClient>().FirstOrDefault(e => !e.IsHeadphone); }
+        }
+
+        /// <summary>What kind of device the default playback endpoint (or the one given) is.</summary>
+        public static GlobalDefinitions.RenderEndpointType GetRenderEndpointType(bool isDefault, AudioEndPointClient endpoint = null)
+        {
+            endpoint = isDefault || endpoint == null ? DefaultRenderEndpoint : endpoint;
+            return endpoint != null && endpoint.IsHeadphone ? GlobalDefinitions.RenderEndpointType.Headphone : GlobalDefinitions.RenderEndpointType.Speaker;
+        }
+
+        /// <summary>Reads the device's endpoints again now.</summary>
+        public void RefreshEndPointsSynchronous()
+        {
+            Refresh(null, NewEndPointChange.NewEndPointStateChanged);
+        }
+
         public List<IAudioEndPoint> AvailableRenderEndPoints { get; } = new List<IAudioEndPoint>();
         public List<IAudioEndPoint> AvailableCaptureEndPoints { get; } = new List<IAudioEndPoint>();
+        /// <summary>The capture endpoints a microphone can be on: the microphones and the line-in.</summary>
+        public List<AudioEndPointClient> AvailableMicrophoneEndPoints
+        {
+            get { return AvailableCaptureEndPoints.Cast<AudioEndPointClient>().Where(e => e.IsMicrophoneEndPoint || e.IsLineInEndPoint).ToList(); }
+        }
+
+        public int MicCountNoLineIn { get { return AvailableCaptureEndPoints.Cast<AudioEndPointClient>().Count(e => e.IsMicrophoneEndPoint); } }
         public int RenderEndpointsEnabled { get { return AvailableRenderEndPoints.Cast<AudioEndPointClient>().Count(e => e.IsEndPointEnabled); } }
         public int CaptureEndpointsEnabled { get { return AvailableCaptureEndPoints.Cast<AudioEndPointClient>().Count(e => e.IsEndPointEnabled); } }
 
@@ -162,13 +219,31 @@ namespace SmartAudio.Core.Client
         /// <summary>Makes a client for each endpoint of the device and follows the device's endpoint changes.</summary>
         public override bool Initialize()
         {
+            _current = this;
             if (!_initialized)
             {
                 _initialized = true;
                 AudioFactory.OnEndPointChange += (endPoint, change) => Refresh(endPoint.FriendlyName, change);
+                foreach (CxHDAudioEndPoint endPoint in AudioFactory.EndPoints)
+                    endPoint.Changed += OnEndPointChanged;
+                AudioFactory.OnEndPointChange += (endPoint, change) =>
+                {
+                    endPoint.Changed -= OnEndPointChanged;
+                    if (change != NewEndPointChange.NewEndPointRemoved)
+                        endPoint.Changed += OnEndPointChanged;
+                };
             }
             Refresh(null, NewEndPointChange.NewEndPointAdded);
             return true;
+        }
+
+        private void OnEndPointChanged(CxHDAudioEndPoint endPoint, string what)
+        {
+            if (what != "Default" || !endPoint.IsRender || !endPoint.DefaultEndPoint || ClientManager == null)
+                return;
+            ClientManager.Mediator.NotifyColleagues(SmartAudio.Core.Mediator.Messages.AUDIO_ENDPOINT_CHANGED, DefaultRenderEndpoint);
+            ClientManager.Mediator.NotifyColleagues(SmartAudio.Core.Mediator.Messages.DefaultEndpointChanged, DefaultRenderEndpoint);
+            ClientManager.Mediator.NotifyColleagues(SmartAudio.Core.Mediator.Messages.EndpointChange, DefaultRenderEndpoint);
         }
 
         private void Refresh(string deviceId, NewEndPointChange change)
@@ -182,6 +257,7 @@ namespace SmartAudio.Core.Client
             AvailableCaptureEndPoints.Clear();
             AvailableCaptureEndPoints.AddRange(_clients.Where(c => c.IsCaptureDevice));
             OnRefreshEndpoints?.Invoke(deviceId, change);
+            ClientManager?.Mediator.NotifyColleagues(SmartAudio.Core.Mediator.Messages.AudioEndPointsChanged);
         }
     }
 

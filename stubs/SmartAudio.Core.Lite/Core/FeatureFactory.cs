@@ -27,8 +27,9 @@ namespace SmartAudio.Core.Audio
     /// <summary>
     /// The framework's mixer: the endpoint enumerator the pages share, and the framework's part of
     /// the mixer's messages: it carries out the master mute requests, tells the master panels the
-    /// state of their endpoints, tells when the default playback endpoint's mute changed and asks
-    /// for a stream's defaults when the streaming mode of that stream changes.
+    /// state of their endpoints, tells when the default playback endpoint's mute changed, and when
+    /// the streaming mode of a stream changes it asks for that stream's defaults (and tells that
+    /// the capture effects were set up again).
     /// </summary>
     public class MixerSettings
     {
@@ -111,6 +112,8 @@ namespace SmartAudio.Core.Audio
             if (playback || capture)
                 Notify(Messages.RestoreDefaults, (int)(playback && capture ? GlobalDefinitions.RestoreDefaultsByStream.Both
                     : playback ? GlobalDefinitions.RestoreDefaultsByStream.Playback : GlobalDefinitions.RestoreDefaultsByStream.Recording));
+            if (capture)
+                Notify(Messages.APO1ControllerChanged, null);
         }
 
         private static bool IsPlaybackMulti(CxHDAudioAudioDirectorMode mode)
@@ -129,37 +132,6 @@ namespace SmartAudio.Core.Interfaces
 {
     /// <summary>A debug trace of the model.</summary>
     public interface IModelTrace
-    {
-    }
-}
-
-namespace SmartAudio.Core.Client.GalmerexRender
-{
-    /// <summary>The render client: the equalizer of the render endpoints.</summary>
-    public class GalmerexRenderClient : AudioClient
-    {
-        public GalmerexRenderClient(IClientManager clientManager)
-            : base("Render Client", clientManager.AudioFactory)
-        {
-            _clientManager = clientManager;
-        }
-    }
-
-    /// <summary>Makes the render client.</summary>
-    public class RenderClientFactory
-    {
-        public GalmerexRenderClient _GalmerexRenderClient;
-
-        public void CreateObjects(IClientManager clientManager)
-        {
-            _GalmerexRenderClient = new GalmerexRenderClient(clientManager);
-        }
-    }
-}
-
-namespace SmartAudio.Core.Client.CnxtRender
-{
-    public class CnxtRenderClientFactory : RenderClientFactory
     {
     }
 }

@@ -12,6 +12,9 @@ namespace SmartAudio.Core
         public const int HtCaption = 2;
 
         public const string AppMixerKey = @"SOFTWARE\SmartAudio\Mixer";
+        /// <summary>Where the program and its companion app keep their shared state.</summary>
+        public const string AppSyncKey = @"SOFTWARE\SmartAudio\Sync";
+        public static int _presetNameLengthLimit = 32;
         public const string AppMicTrayKey = @"SOFTWARE\SmartAudio\MicTray";
         public const string MutePlaybackRegValue = "MutePlayback";
         public const string MuteCaptureRegValue = "MuteCapture";
@@ -44,6 +47,22 @@ namespace SmartAudio.Core
             public double changeLength;
             public bool allEndpointsMuted;
             public bool isInitialized;
+        }
+
+        public enum RenderEndpointType { Speaker, Headphone }
+
+        /// <summary>The voice mode shared with the companion app.</summary>
+        public enum SspValues { Off, OnlyMyVoice, MultipleVoices }
+
+        /// <summary>The balloons of the tray icon.</summary>
+        public enum TrayMessage { JackPluggedIn, JackPluggedOut }
+
+        /// <summary>The enhancement mode shared with the companion app.</summary>
+        public enum OutputModeValues { Off, Music, Voice, Movie }
+
+        /// <summary>The enhancement settings of an output mode.</summary>
+        public class EnhancementSettings
+        {
         }
 
         /// <summary>The streams whose defaults a restore covers.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the framework's page handlers: a WPF control that shows a client once it is connected
-// to it.
+// to it, and the tab item a page is shown in.
 using System.Windows.Controls;
 
 namespace SmartAudio.Core
@@ -34,5 +34,13 @@ namespace SmartAudio.Core
         public virtual void Refresh()
         {
         }
+    }
+}
+
+namespace SmartAudio.Core
+{
+    /// <summary>A tab of the main window.</summary>
+    public class SmartAudioTabItem : TabItem
+    {
     }
 }

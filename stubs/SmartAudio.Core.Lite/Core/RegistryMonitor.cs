@@ -13,6 +13,7 @@ namespace SmartAudio.Core.WinSDKHelpers
         private readonly string _value;
         private readonly T _defaultValue;
         private Thread _thread;
+        private volatile bool _stopped;
 
         public RegistryMonitor(RegistryHive hive, string key, string value)
             : this(hive, key, value, default(T))
@@ -27,26 +28,39 @@ namespace SmartAudio.Core.WinSDKHelpers
             _defaultValue = defaultValue;
         }
 
+        public string _registryValueName { get { return _value; } }
+
         /// <summary>How often the value is read.</summary>
         public static int PollMilliseconds = 100;
 
         /// <summary>Raised on the monitor's thread with RegistryValueEventArgs.</summary>
         public event EventHandler RegistryKeyChangedEvent;
 
+        /// <summary>Starts watching from the value the registry holds now.</summary>
         public void Start()
         {
             if (_thread != null)
                 return;
-            _thread = new Thread(Watch) { IsBackground = true, Name = "RegistryMonitor " + _value };
+            _stopped = false;
+            T before = Read();
+            _thread = new Thread(() => Watch(before)) { IsBackground = true, Name = "RegistryMonitor " + _value };
             _thread.Start();
         }
 
-        private void Watch()
+        public void Stop()
         {
-            T before = Read();
+            _stopped = true;
+            _thread = null;
+        }
+
+        private void Watch(T before)
+        {
+            Thread self = Thread.CurrentThread;
             while (true)
             {
                 Thread.Sleep(PollMilliseconds);
+                if (_stopped || _thread != self)
+                    return;
                 T after = Read();
                 if (!Equals(after, before))
                 {

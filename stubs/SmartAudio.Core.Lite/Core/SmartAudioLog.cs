@@ -6,7 +6,7 @@ namespace SmartAudio.Core
 {
     public enum Severity
     {
-        Verbose, Debug, Low,
+        Verbose, DETAILED_TRACE = Verbose, Debug, Low,
         Info, Information = Info, Informational = Info,
         Warning, Warn = Warning,
         Error, ERROR = Error,

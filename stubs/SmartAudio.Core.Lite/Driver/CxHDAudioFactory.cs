@@ -13,30 +13,55 @@ namespace CxHDAudioAPILib
 
     public enum CxSpeakerConfigType
     {
-        CxSpeakerConfigType_Stereo, cxStereo = CxSpeakerConfigType_Stereo,
-        CxSpeakerConfigType_Quad, cxQuad = CxSpeakerConfigType_Quad,
-        CxSpeakerConfigType_Surround51PlusRemap, cxSurround51PlusRemap = CxSpeakerConfigType_Surround51PlusRemap,
-        CxSpeakerConfigType_Surround71PlusRemap, cxSurround71PlusRemap = CxSpeakerConfigType_Surround71PlusRemap
+        UNKNOWN_SPEAKER,
+        STEREO_SPEAKER, CxSpeakerConfigType_Stereo = STEREO_SPEAKER, cxStereo = STEREO_SPEAKER,
+        QUADRAPHONIC_SPEAKER, CxSpeakerConfigType_Quad = QUADRAPHONIC_SPEAKER, cxQuad = QUADRAPHONIC_SPEAKER,
+        SPEAKER_5POINT1, CxSpeakerConfigType_Surround51PlusRemap = SPEAKER_5POINT1, cxSurround51PlusRemap = SPEAKER_5POINT1,
+        SPEAKER_7POINT1, cxSurround71PlusRemap = SPEAKER_7POINT1
+    }
+
+    /// <summary>The driver's AudioSmart speaker and room correction settings of an endpoint.</summary>
+    public enum CxAudioSmart5point1
+    {
+        AUDIO_SMART_SPEAKER_TYPE_5_1_CENTER, AUDIO_SMART_SPEAKER_TYPE_5_1_WOOFER, AUDIO_SMART_SPEAKER_TYPE_5_1_SURROUND,
+        AUDIO_SMART_SPEAKER_TYPE_5_1_SIDE, AUDIO_SMART_SPEAKER_TYPE_5_1_FRONT, AUDIO_SMART_SPEAKER_TYPE_5_1_BASEMGNT,
+        AUDIO_SMART_SPEAKER_TYPE_5_1_SWAPCENTER, AUDIO_SMART_SPEAKER_TYPE_5_1_SPK_FILL,
+        CX_CONFIG_SMART_ROOMCORRECTION_Enable, CX_CONFIG_SMART_ROOMCORRECTION_FRONT_LEFT_CHANNEL_AMP_dB,
+        CX_CONFIG_SMART_ROOMCORRECTION_FRONT_RIGHT_CHANNEL_AMP_dB, CX_CONFIG_SMART_ROOMCORRECTION_SIDES_LEFT_CHANNEL_AMP_dB,
+        CX_CONFIG_SMART_ROOMCORRECTION_SIDES_RIGHT_CHANNEL_AMP_dB, CX_CONFIG_SMART_ROOMCORRECTION_WOOFER_CHANNEL_AMP_dB
     }
 
     public enum CxBitsPerSample { CxBitsPerSample_16, CxBitsPerSample_24, CxBitsPerSample_32 }
 
     public enum CxSamplesPerSecond { CxSamplesPerSecond_11025, CxSamplesPerSecond_44100, CxSamplesPerSecond_48000, CxSamplesPerSecond_96000 }
 
-    public enum CxRenderDeviceType { CxRenderDeviceTypeSpeaker, CxRenderDeviceTypeHeadphone, CxRenderDeviceTypeLineOut }
+    public enum CxRenderDeviceType { CxRenderDeviceTypeSpeaker, CxRenderDeviceTypeHeadphone, Headphones = CxRenderDeviceTypeHeadphone, CxRenderDeviceTypeLineOut }
 
     public enum CxHDAudioAudioDirectorMode
     {
         CxHDAudioAudioDirectorMode_Classic, CxHDAudioAudioDirectorMode_MultiStreaming,
         CxHDAudioAudioDirectorMode_DualStreaming_PlaybackOnly, CxHDAudioAudioDirectorMode_DualStreaming_CaptureOnly,
-        CxHDAudioAudioDirectorModeMIHD, CxHDAudioAudioDirectorModeMIBC
+        CxHDAudioAudioDirectorModeMIHD, CxHDAudioAudioDirectorModeMIBC,
+        ModeAudioOnlyNoOSS, ModeAudioOnlyOSSFallback,
+        CX_HDAUDIO_DIRECTOR_PLAYBACK = CxHDAudioAudioDirectorMode_DualStreaming_PlaybackOnly,
+        CX_HDAUDIO_DIRECTOR_CAPTURE = CxHDAudioAudioDirectorMode_DualStreaming_CaptureOnly
     }
+
+    /// <summary>The voice processing (SSP) of a microphone.</summary>
+    public enum CxAudioSmartSSPStatus
+    {
+        CX_SMARTSSP_NONE, CX_SMARTSSP_ENABLE, CX_SMARTSSP_ONLY_MY_VOICE, CX_SMARTSSP_MULTIPLE_VOICES,
+        CX_SMARTSSP_AUTO_SPEECH_RECOGNITION, CX_SMARTSSP_VOICE_OVER_IP, CX_SMARTSSP_MONO_MIC_PF, CX_SMARTSSP_MONO_MIC_AEC1_ON,
+        CX_SMARTSSP_MONO_MIC_AEC2_ON, CX_SMARTSSP_MONO_MIC_OFF, CX_SMARTSSP_MONO_MIC_DEFAULT, CX_SMARTSSP_UNKNOWN
+    }
+
+    public enum CxCaptureDeviceType { CX_CAPTURE_INTERNAL_MIC, CX_CAPTURE_EXT_MIC, CX_CAPTURE_LINEIN, CX_CAPTURE_STEREO_MIX }
 
     /// <summary>What an endpoint of the machine is.</summary>
     public enum CxEndPointKind { Speakers, Headphones, Microphone, ExternalMicrophone, LineIn, StereoMix }
 
     /// <summary>The driver object: the device's endpoints and its configuration.</summary>
-    public class CxHDAudioFactory
+    public partial class CxHDAudioFactory
     {
         private readonly List<CxHDAudioEndPoint> _endPoints = new List<CxHDAudioEndPoint>();
 
@@ -52,6 +77,8 @@ namespace CxHDAudioAPILib
         }
 
         public bool IsDemoMode { get; set; }
+        /// <summary>Whether the internal microphone is a single (mono) one; this machine's is an array.</summary>
+        public bool IsMonoMic { get; set; }
         public bool IsEndpointStateMode { get; set; }
         public bool EnableEvents { get; set; } = true;
         public CxHostOperatingSystemType HostOperatingSystem { get; set; } = CxHostOperatingSystemType.cxWin10;
@@ -101,6 +128,12 @@ namespace CxHDAudioAPILib
     public interface ICxHDAudioEndPoint
     {
         object MasterVolume { get; }
+        string DeviceID { get; }
+        string FriendlyName { get; }
+        string ShortName { get; }
+        bool IsEnabled { get; }
+        bool DefaultEndPoint { get; }
+        bool DefaultCommEndPoint { get; }
     }
 
     /// <summary>One endpoint of the device.</summary>
@@ -118,6 +151,7 @@ namespace CxHDAudioAPILib
         }
 
         internal CxHDAudioFactory Factory { get; set; }
+        public string DeviceID { get { return "{0.0." + (IsRender ? "0" : "1") + ".00000000}." + FriendlyName; } }
         public string FriendlyName { get; set; }
         public string ShortName { get; set; }
         public CxEndPointKind Kind { get; }
@@ -130,6 +164,16 @@ namespace CxHDAudioAPILib
         public CxSamplesPerSecond SamplesPerSecond { get; set; } = CxSamplesPerSecond.CxSamplesPerSecond_44100;
         public uint Channels { get; set; } = 2;
         public bool SpreadingEnabled { get; set; }
+        /// <summary>The channel playing the test tone: 0 front left, 1 front right, 2 center, 3 subwoofer, 4 and 5 the rear or side pair; -1 none.</summary>
+        public int TestToneChannel { get; set; } = -1;
+        /// <summary>The voice processing of a microphone: "only my voice" until it is set.</summary>
+        public CxAudioSmartSSPStatus SmartSsp { get; set; } = CxAudioSmartSSPStatus.CX_SMARTSSP_ONLY_MY_VOICE;
+        /// <summary>The mode that enabling the voice processing again brings back.</summary>
+        internal CxAudioSmartSSPStatus LastSmartSsp { get; set; } = CxAudioSmartSSPStatus.CX_SMARTSSP_ONLY_MY_VOICE;
+
+        /// <summary>The AudioSmart speaker switches (on) and room correction (off, 0 dB).</summary>
+        public Dictionary<CxAudioSmart5point1, int> AudioSmart5point1 { get; } = Enum.GetValues(typeof(CxAudioSmart5point1)).Cast<CxAudioSmart5point1>()
+            .ToDictionary(k => k, k => k.ToString().StartsWith("AUDIO_SMART_SPEAKER_TYPE") ? 1 : 0);
 
         public bool IsEnabled
         {
@@ -378,7 +422,45 @@ namespace CxHDAudioAPILib
 
         public void SetSpeakerConfig(string endpointName, CxSpeakerConfigType config)
         {
+            if (config == CxSpeakerConfigType.UNKNOWN_SPEAKER)
+                throw new ArgumentException("Not a speaker configuration", "config");
             _factory.FindEndPoint(endpointName).SpeakerConfig = config;
+        }
+
+        public CxAudioSmartSSPStatus GetAudioSmartSSPEx(string deviceId, bool isExternalMic)
+        {
+            return FindDevice(deviceId).SmartSsp;
+        }
+
+        public void SetAudioSmartSSP(string deviceId, bool isExternalMic, CxAudioSmartSSPStatus status)
+        {
+            if (status == CxAudioSmartSSPStatus.CX_SMARTSSP_UNKNOWN)
+                throw new ArgumentException("Not a voice processing mode", "status");
+            var device = FindDevice(deviceId);
+            if (device.SmartSsp != CxAudioSmartSSPStatus.CX_SMARTSSP_NONE)
+                device.LastSmartSsp = device.SmartSsp;
+            device.SmartSsp = status == CxAudioSmartSSPStatus.CX_SMARTSSP_ENABLE ? device.LastSmartSsp : status;
+        }
+
+        /// <summary>The voice processing a microphone has after a reset.</summary>
+        public CxAudioSmartSSPStatus GetAudioSmartSSPDefault(string deviceId)
+        {
+            return FindDevice(deviceId).Kind == CxEndPointKind.Microphone ? CxAudioSmartSSPStatus.CX_SMARTSSP_ONLY_MY_VOICE : CxAudioSmartSSPStatus.CX_SMARTSSP_MONO_MIC_DEFAULT;
+        }
+
+        public int GetAudioSmart5point1(string deviceId, CxAudioSmart5point1 key)
+        {
+            return FindDevice(deviceId).AudioSmart5point1[key];
+        }
+
+        public void SetAudioSmart5point1(string deviceId, CxAudioSmart5point1 key, int value)
+        {
+            FindDevice(deviceId).AudioSmart5point1[key] = value;
+        }
+
+        private CxHDAudioEndPoint FindDevice(string deviceId)
+        {
+            return _factory.EndPoints.FirstOrDefault(e => e.DeviceID == deviceId) ?? throw new ArgumentException("No endpoint " + deviceId);
         }
     }
 

@@ -7,6 +7,9 @@ namespace SmartAudio.Localization
     {
         private static readonly List<SmartAudioStringTable> _tables = new List<SmartAudioStringTable>();
 
+        /// <summary>Called after a change of language, to put the jack type names in the new language.</summary>
+        public static System.Action UpdateRetaskingStrings { get; set; }
+
         public static void RegisterStringTable(SmartAudioStringTable table)
         {
             if (!_tables.Contains(table))

@@ -49,9 +49,9 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
 				{
 					return false;
 				}
-				// The mediator sends the speaker layout as a boxed int; it must be one of the
-				// Connection values or SetImage leaves the view unchanged.
-				ClientManager.Instance.Mediator.Register(Messages.RoomCorrection, delegate(object param)
+				// The speaker configuration tab sends its layout as a boxed int; it must be one of
+				// the Connection values or SetImage leaves the view unchanged.
+				ClientManager.Instance.Mediator.Register(Messages.SPEAKER_CONFIG_CHANGED, delegate(object param)
 				{
 					SetImage((int)param);
 				});

@@ -13,7 +13,7 @@ using SmartAudio.Core.Audio.Controls;
 using SmartAudio.Core.Utilities;
 using SmartAudio.AlreTra.Core;
 using System.ComponentModel;
-using HpLocalizableStrings = SmartAudio.AlreTra.Localization.HpLocalizableStrings;
+using HpLocalizableStrings = SmartAudio.AlreTra.HpLocalizableStrings;
 using SmartAudio.Core.Audio.Resources;
 using System.Media;
 
@@ -71,8 +71,9 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
                 if (_listeningExperienceClient == null)
                     return false;
 
-                // Lets the client reset this tab without holding a reference to it.
-                _listeningExperienceClient.RestoreEnhDefaults = RestoreDefaults;
+                // Lets the client reset this tab without holding a reference to it. Added to the
+                // enhancement panel's restore, which the client runs too.
+                _listeningExperienceClient.RestoreEnhDefaults += RestoreDefaults;
 
                 #region set click box status
                 this.cbCenter.IsChecked = GetSpeakerConfig5point1(CxAudioSmart5point1.AUDIO_SMART_SPEAKER_TYPE_5_1_CENTER);

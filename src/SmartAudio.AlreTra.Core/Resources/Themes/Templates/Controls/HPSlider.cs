@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using SmartAudio.Core;
 using SmartAudio.Core.Mediator;
@@ -36,9 +37,16 @@ namespace SmartAudio.AlreTra.Core.Resources.Themes.Templates.Controls
 
         private bool _userMoving;
 
+        /// <summary>
+        /// By default the slider shows the band of its DataContext: its range (SliderMinimum,
+        /// SliderMaximum, 0 to 100 without one) and its value (SliderValue, two-way). The range is
+        /// bound first, so a value is never cut to the range of the band shown before.
+        /// </summary>
         public HPSlider()
         {
-            Maximum = 100;
+            SetBinding(MinimumProperty, new Binding("SliderMinimum") { FallbackValue = 0.0 });
+            SetBinding(MaximumProperty, new Binding("SliderMaximum") { FallbackValue = 100.0 });
+            SetBinding(ValueProperty, new Binding("SliderValue") { Mode = BindingMode.TwoWay });
         }
 
         /// <summary>An EndpointType (as int) for an endpoint slider, or an EndPointSlider value for a master slider.</summary>

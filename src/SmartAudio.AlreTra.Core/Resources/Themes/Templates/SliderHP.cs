@@ -1,0 +1,18 @@
+namespace SmartAudio.AlreTra.Core.Resources.Themes.Templates
+{
+    /// <summary>
+    /// The slider images of the skin in use. The skins' art is not part of the program's files, so
+    /// the sliders draw with their plain template.
+    /// </summary>
+    public static class SliderHP
+    {
+        public static string Skin { get; private set; }
+        public static bool UseSkinTheme2 { get; private set; }
+
+        public static void LoadSliderImages(string defaultSkin, bool useSkinTheme2)
+        {
+            Skin = defaultSkin;
+            UseSkinTheme2 = useSkinTheme2;
+        }
+    }
+}
