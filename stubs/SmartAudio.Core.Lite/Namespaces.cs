@@ -12,3 +12,4 @@ namespace SmartAudio.Core.Audio.Resources { internal static class NamespaceMarke
 namespace SmartAudio.Core.HDAudio { internal static class NamespaceMarker { } }
 namespace SmartAudio.Callario.SADriver.SystemParameters { internal static class NamespaceMarker { } }
 namespace SmartAudio.Core.FirmwareCommWrapper { internal static class NamespaceMarker { } }
+namespace SmartAudio.Core.Localization { internal static class NamespaceMarker { } }

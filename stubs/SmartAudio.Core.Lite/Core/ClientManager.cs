@@ -3,6 +3,9 @@
 // the mediator and the global objects.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
+using System.Windows.Threading;
 using CxHDAudioAPILib;
 using SmartAudio.Core.Client;
 using SmartAudio.Core.Interfaces;
@@ -42,7 +45,34 @@ namespace SmartAudio.Core
         {
             AudioFactory = audioFactory;
             CmdLine = new CommandLine(commandLine);
+            Dispatcher = Dispatcher.CurrentDispatcher;
+            Mediator.MessageSent += (message, args) =>
+            {
+                if (message == Messages.Event_OverrideCurrentLocaleSet)
+                    ChangeLanguage();
+            };
             Instance = this;
+        }
+
+        /// <summary>The dispatcher of the thread that made the client manager: the program's UI thread.</summary>
+        public Dispatcher Dispatcher { get; }
+
+        /// <summary>The culture the program shows its strings in.</summary>
+        public string CurrentLocale { get; set; }
+
+        /// <summary>
+        /// Puts the program in the language of CurrentLocale: the UI culture, the jack type names,
+        /// each module, and the language messages the pages listen for.
+        /// </summary>
+        private void ChangeLanguage()
+        {
+            if (!string.IsNullOrEmpty(CurrentLocale))
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(CurrentLocale);
+            SmartAudio.Localization.SmartAudioStringTable.UpdateRetaskingStrings?.Invoke();
+            foreach (AudioClient module in _modules.ToArray())
+                module.OnLanguageChanged(null);
+            foreach (var message in new[] { Messages.LanguageChange, Messages.LanguageChanged, Messages.LanguageUpdated, Messages.MainWindowChangeLanguage })
+                Mediator.NotifyColleagues(message, CurrentLocale);
         }
 
         public CxHDAudioFactory AudioFactory { get; }
@@ -81,9 +111,11 @@ namespace SmartAudio.Core
                 _modules.Add(module);
         }
 
-        /// <summary>Restores each module's defaults, in the order they were registered; false when any module fails.</summary>
+        /// <summary>Restores each module's defaults, in the order they were registered, on the program's UI thread; false when any module fails.</summary>
         public bool RestoreToDefaults()
         {
+            if (!Dispatcher.CheckAccess())
+                return (bool)Dispatcher.Invoke(DispatcherPriority.Normal, new Func<bool>(RestoreToDefaults));
             bool restored = true;
             foreach (AudioClient module in _modules.ToArray())
                 restored &= module.OnRestoreToDefaults(Settings);
@@ -98,6 +130,8 @@ namespace SmartAudio.Core
         public bool SpeakerSpreading { get; set; }
         public bool ShowJackPopup { get; set; } = true;
         public bool ShowJackPopupBalloon { get; set; } = true;
+        /// <summary>Whether the user chose the language instead of following Windows.</summary>
+        public bool OverrideCurrentLocale { get; set; }
     }
 
     /// <summary>The product configuration: branding and feature switches, as this product sets them.</summary>
@@ -129,6 +163,10 @@ namespace SmartAudio.Core
         public bool ShowSspVoipOption { get; set; } = true;
         public bool ShowCallarioBrandingImages { get; set; }
         public bool HideCaptureDropdown { get; set; }
+        public bool ShowJackRetaskingButton { get; set; } = true;
+        /// <summary>How the streaming modes are offered: 0 none, 1 classic or multi-stream, 3, 5 or 7 multi-stream for playback, capture or both.</summary>
+        public int SplitStreamingMode { get; set; } = 7;
+        public bool ResetStreamingModesOnDefaultSettings { get; set; } = true;
     }
 
     /// <summary>Values the pages share while the program runs.</summary>
@@ -169,5 +207,15 @@ namespace SmartAudio.Core
 
         public string[] Arguments { get; }
         public bool IsDemoMode { get { return Array.Exists(Arguments, a => a.Equals("/demo", StringComparison.OrdinalIgnoreCase)); } }
+
+        /// <summary>The testing options, as flags: "/testing:N" on the command line, 0 without it.</summary>
+        public int TestingOptions
+        {
+            get
+            {
+                string option = Array.Find(Arguments, a => a.StartsWith("/testing:", StringComparison.OrdinalIgnoreCase));
+                return option != null && int.TryParse(option.Substring("/testing:".Length), out int flags) ? flags : 0;
+            }
+        }
     }
 }

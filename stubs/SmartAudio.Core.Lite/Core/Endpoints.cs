@@ -155,7 +155,8 @@ namespace SmartAudio.Core.Client
     }
 
     /// <summary>
-    /// The clients of the device's render and capture endpoints; kept in step with the device. The
+    /// The clients of the device's render and capture endpoints; kept in step with the device, on
+    /// the program's UI thread. The
     /// framework tells the pages when the endpoints change (AudioEndPointsChanged) and when the
     /// default playback endpoint changes (AUDIO_ENDPOINT_CHANGED, DefaultEndpointChanged,
     /// EndpointChange).
@@ -248,6 +249,12 @@ namespace SmartAudio.Core.Client
 
         private void Refresh(string deviceId, NewEndPointChange change)
         {
+            var dispatcher = SmartAudio.Core.ClientManager.Instance?.Dispatcher;
+            if (dispatcher != null && !dispatcher.CheckAccess())
+            {
+                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => Refresh(deviceId, change)));
+                return;
+            }
             _clients.RemoveAll(c => !AudioFactory.EndPoints.Contains(c.EndPoint));
             foreach (CxHDAudioEndPoint endPoint in AudioFactory.EndPoints)
                 if (!_clients.Any(c => c.EndPoint == endPoint))

@@ -14,6 +14,7 @@ namespace SmartAudio.Core
         public const string AppMixerKey = @"SOFTWARE\SmartAudio\Mixer";
         /// <summary>Where the program and its companion app keep their shared state.</summary>
         public const string AppSyncKey = @"SOFTWARE\SmartAudio\Sync";
+        public const string AppUtilStatusValue = "UtilStatus";
         public static int _presetNameLengthLimit = 32;
         public const string AppMicTrayKey = @"SOFTWARE\SmartAudio\MicTray";
         public const string MutePlaybackRegValue = "MutePlayback";

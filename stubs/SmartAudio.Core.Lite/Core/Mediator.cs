@@ -66,3 +66,9 @@ namespace SmartAudio.Core.Mediator
         public event Action<Messages, object> MessageSent;
     }
 }
+
+namespace SmartAudio.Core.Mediator.PropertyValues
+{
+    /// <summary>Which streams the pop-up that follows a streaming mode change offers to set up.</summary>
+    public enum PopUp_OptionsPropertyValue { SB_Run_Options, Recording_Run_Options, Both_Run_Options }
+}

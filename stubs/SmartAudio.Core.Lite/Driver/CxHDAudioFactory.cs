@@ -113,6 +113,19 @@ namespace CxHDAudioAPILib
                 OnEndPointChange?.Invoke(endPoint, change);
         }
 
+        /// <summary>What the driver can reset to its defaults, and its default streaming setup.</summary>
+        public void IsDriverSupportResetFeature(out bool isDriverSupportReset, out bool isEnableClassicMode, out bool isDSPeffectsEnabled,
+            out bool isSysTrayEnabled, out bool isNotifyUserEnabled, out bool isLegacySpeakerDisplay, out bool resetEndpointRender,
+            out bool resetEndpointCapture, out bool resetShowBrandLogo, out bool resetMuteLed, out bool resetMicLed,
+            out bool resetNoiseSuppression, out bool resetPcSpeakerSwitch, out bool isDisableMultiStreamCaptureMode,
+            out bool isDisableMultiStreamPlaybackMode)
+        {
+            isDriverSupportReset = isEnableClassicMode = isDSPeffectsEnabled = isSysTrayEnabled = isNotifyUserEnabled = true;
+            resetEndpointRender = resetEndpointCapture = resetMuteLed = resetMicLed = resetNoiseSuppression = true;
+            isLegacySpeakerDisplay = resetShowBrandLogo = resetPcSpeakerSwitch = false;
+            isDisableMultiStreamCaptureMode = isDisableMultiStreamPlaybackMode = false;
+        }
+
         public void RefreshLocalizedEndpointNames()
         {
             LocalizedEndpointCulture = SmartAudio.Core.WinSDKHelpers.RegistryUtils.GetLocalizedEP();
