@@ -12,6 +12,7 @@ using SmartAudio.DTS;
 using SmartAudio.Core.Interfaces;
 using SmartAudio.AlreTra.Core.Resources.Themes.Templates.Controls;
 using SmartAudio.AlreTra.Client.ListeningExperience;
+using Mediator = SmartAudio.Core.Mediator;
 
 namespace SmartAudio.AlreTra
 {
@@ -100,7 +101,7 @@ namespace SmartAudio.AlreTra
                 // With no enhancement plugin, the listening experience tab is absent, so recording
                 // experience sits at a different index. Advanced settings is always taken to be
                 // the tab right after it.
-                if (EnhancementPlugin.PluginType == PluginFactoryType.None)
+                if (EnhancementPlugin.PluginType == EnhancementPlugin.EnhancementType.None)
                 {
                     RecordingExperienceIndex = (int)MainWindowTabNames.MainTab_NoListeningExperienceRecordingExperienceTabName;
                 }

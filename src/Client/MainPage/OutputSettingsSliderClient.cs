@@ -45,7 +45,7 @@ namespace SmartAudio.AlreTra.Client.MainPage
             }
             catch (Exception ex)
             {
-                Core.SmartAudioLog.Log("SmartAudio.AlreTra.Client.MainPage:OutputSettingsSliderClient()", Core.Severity.Error, ex);
+                SmartAudio.Core.SmartAudioLog.Log("SmartAudio.AlreTra.Client.MainPage:OutputSettingsSliderClient()", SmartAudio.Core.Severity.Error, ex);
             }
         }
 
@@ -76,10 +76,10 @@ namespace SmartAudio.AlreTra.Client.MainPage
         {
             AudioEndpointEnumerator = audioEndpointEnumerator;
             audioEndpointEnumerator.OnDeviceFormatChanged += 
-                new Core.Interfaces.DeviceFormatChangedHandler(audioEndpointEnumerator_OnDeviceFormatChanged);
+                new SmartAudio.Core.Interfaces.DeviceFormatChangedHandler(audioEndpointEnumerator_OnDeviceFormatChanged);
         }
 
-        void audioEndpointEnumerator_OnDeviceFormatChanged(Core.Client.AudioEndPointClient endPoint)
+        void audioEndpointEnumerator_OnDeviceFormatChanged(SmartAudio.Core.Client.AudioEndPointClient endPoint)
         {
             Trace.WriteLine("OutputSettingsSliderClient.OnDeviceFormatChanged()");
             // The config has changed: Get the current value again
@@ -132,7 +132,7 @@ namespace SmartAudio.AlreTra.Client.MainPage
                 }
                 catch (Exception ex)
                 {
-                    Core.SmartAudioLog.Log("SmartAudio.AlreTra.Client.MainPage:CurrentValue {get} ", SmartAudio.Core.Severity.Error, ex);
+                    SmartAudio.Core.SmartAudioLog.Log("SmartAudio.AlreTra.Client.MainPage:CurrentValue {get} ", SmartAudio.Core.Severity.Error, ex);
                 }
 
                 return _speakerConfig;
@@ -154,7 +154,7 @@ namespace SmartAudio.AlreTra.Client.MainPage
                     // SetSpeakerConfig does not re-read and push a value back into the slider
                     // mid-set.
                     AudioEndpointEnumerator.OnDeviceFormatChanged -=
-                    new Core.Interfaces.DeviceFormatChangedHandler(audioEndpointEnumerator_OnDeviceFormatChanged);
+                    new SmartAudio.Core.Interfaces.DeviceFormatChangedHandler(audioEndpointEnumerator_OnDeviceFormatChanged);
 
                     switch (_speakerConfig)
                     {
@@ -178,11 +178,11 @@ namespace SmartAudio.AlreTra.Client.MainPage
 
                     // Resubscribes only on success; if SetSpeakerConfig throws, the handler stays
                     // detached and later external format changes no longer refresh the slider.
-                    AudioEndpointEnumerator.OnDeviceFormatChanged += new Core.Interfaces.DeviceFormatChangedHandler(audioEndpointEnumerator_OnDeviceFormatChanged);
+                    AudioEndpointEnumerator.OnDeviceFormatChanged += new SmartAudio.Core.Interfaces.DeviceFormatChangedHandler(audioEndpointEnumerator_OnDeviceFormatChanged);
                 }
                 catch (Exception ex)
                 {
-                    Core.SmartAudioLog.Log("SmartAudio.AlreTra.Client.MainPage:CurrentValue {set} ", SmartAudio.Core.Severity.Error, ex);
+                    SmartAudio.Core.SmartAudioLog.Log("SmartAudio.AlreTra.Client.MainPage:CurrentValue {set} ", SmartAudio.Core.Severity.Error, ex);
                 }
             }
         }

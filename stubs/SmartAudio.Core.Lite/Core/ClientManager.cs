@@ -141,6 +141,9 @@ namespace SmartAudio.Core
         public string ApplicationTooltip { get; set; } = "Audio Controls";
         public string DefaultSkin { get; set; } = "SmartAudio.HP.Default";
         public bool UseSkinTheme2ForSliders { get; set; }
+        public bool EnableDalmeRixBranding { get; set; }
+        public bool EnableBandOBranding { get; set; }
+        public bool AboutSRSUseDTS { get; set; } = true;
         public bool RegistryMonitorForJackSensing { get; set; }
         public bool DisplayHorizontalMixerPage { get; set; }
         public bool UseAlternateSkinImages { get; set; }

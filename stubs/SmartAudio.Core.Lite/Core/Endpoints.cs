@@ -161,7 +161,7 @@ namespace SmartAudio.Core.Client
     /// default playback endpoint changes (AUDIO_ENDPOINT_CHANGED, DefaultEndpointChanged,
     /// EndpointChange).
     /// </summary>
-    public class AudioEndPointClientEnumerator : AudioClient
+    public class AudioEndPointClientEnumerator : SmartAudio.Core.Audio.Endpoints.AudioEndpointEnumerator
     {
         private readonly List<AudioEndPointClient> _clients = new List<AudioEndPointClient>();
         private bool _initialized;
@@ -203,8 +203,6 @@ namespace SmartAudio.Core.Client
             Refresh(null, NewEndPointChange.NewEndPointStateChanged);
         }
 
-        public List<IAudioEndPoint> AvailableRenderEndPoints { get; } = new List<IAudioEndPoint>();
-        public List<IAudioEndPoint> AvailableCaptureEndPoints { get; } = new List<IAudioEndPoint>();
         /// <summary>The capture endpoints a microphone can be on: the microphones and the line-in.</summary>
         public List<AudioEndPointClient> AvailableMicrophoneEndPoints
         {
@@ -258,7 +256,11 @@ namespace SmartAudio.Core.Client
             _clients.RemoveAll(c => !AudioFactory.EndPoints.Contains(c.EndPoint));
             foreach (CxHDAudioEndPoint endPoint in AudioFactory.EndPoints)
                 if (!_clients.Any(c => c.EndPoint == endPoint))
-                    _clients.Add(new AudioEndPointClient(endPoint, AudioFactory, false));
+                {
+                    var client = new AudioEndPointClient(endPoint, AudioFactory, false);
+                    client.OnDeviceFormatChanged += RaiseDeviceFormatChanged;
+                    _clients.Add(client);
+                }
             AvailableRenderEndPoints.Clear();
             AvailableRenderEndPoints.AddRange(_clients.Where(c => c.IsRenderDevice));
             AvailableCaptureEndPoints.Clear();
@@ -327,5 +329,43 @@ namespace SmartAudio.Core.Audio.Endpoints
                 FirePropertyChanged("Boost");
             }
         }
+    }
+}
+
+namespace SmartAudio.Core.Audio.Endpoints
+{
+    /// <summary>The render and capture endpoints, and the format changes of any of them.</summary>
+    public class AudioEndpointEnumerator : AudioClient
+    {
+        public AudioEndpointEnumerator(string name, CxHDAudioFactory audioFactory)
+            : base(name, audioFactory)
+        {
+        }
+
+        public List<IAudioEndPoint> AvailableRenderEndPoints { get; } = new List<IAudioEndPoint>();
+        public List<IAudioEndPoint> AvailableCaptureEndPoints { get; } = new List<IAudioEndPoint>();
+
+        public event DeviceFormatChangedHandler OnDeviceFormatChanged;
+
+        protected void RaiseDeviceFormatChanged(AudioEndPointClient endPoint)
+        {
+            OnDeviceFormatChanged?.Invoke(endPoint);
+        }
+    }
+}
+
+namespace SmartAudio.Core.Client
+{
+    /// <summary>A value within a range, as a slider shows it.</summary>
+    public class RangeObject : AudioClient
+    {
+        public RangeObject(string name, CxHDAudioFactory audioFactory)
+            : base(name, audioFactory)
+        {
+        }
+
+        public double Minimum { get; set; }
+        public double Maximum { get; set; }
+        public virtual double CurrentValue { get; set; }
     }
 }

@@ -8,8 +8,10 @@ namespace SmartAudio.Core
 {
     public static class GlobalDefinitions
     {
-        public const int WmNclbuttondown = 0xA1;
-        public const int HtCaption = 2;
+        public const int WmNclbuttondown = 0xA1, WM_NCLBUTTONDOWN = WmNclbuttondown;
+        public const int HtCaption = 2, HT_CAPTION = HtCaption;
+        /// <summary>The font of the program's text.</summary>
+        public static string FontFamily = "Segoe UI";
 
         public const string AppMixerKey = @"SOFTWARE\SmartAudio\Mixer";
         /// <summary>Where the program and its companion app keep their shared state.</summary>
