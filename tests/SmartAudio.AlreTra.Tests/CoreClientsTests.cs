@@ -37,6 +37,11 @@ namespace SmartAudio.AlreTra.Tests
 
             _clientManager.Settings.SelectedLocale = "fr-FR";
             Assert.Equal("English", languages.SelectedItem);
+
+            languages.SelectedIndex = 1;
+            languages.SelectedIndex = -1;
+            languages.SelectedIndex = 2;
+            Assert.Equal("zh-Hans", _clientManager.Settings.SelectedLocale);
         }
 
         [Fact]

@@ -33,6 +33,7 @@ namespace SmartAudio.AlreTra.Tests
             StorePreset(Registry.LocalMachine, 0, "Flat", 0);
             StorePreset(Registry.LocalMachine, 1, "Rock", 60);
             StorePreset(Registry.CurrentUser, 100, "Mine", 4);
+            StorePreset(Registry.LocalMachine, 3, "After a gap", 0);
 
             var list = new DtsPresetListClient();
 

@@ -223,14 +223,7 @@ namespace SmartAudio.Core.Client
             {
                 _initialized = true;
                 AudioFactory.OnEndPointChange += (endPoint, change) => Refresh(endPoint.FriendlyName, change);
-                foreach (CxHDAudioEndPoint endPoint in AudioFactory.EndPoints)
-                    endPoint.Changed += OnEndPointChanged;
-                AudioFactory.OnEndPointChange += (endPoint, change) =>
-                {
-                    endPoint.Changed -= OnEndPointChanged;
-                    if (change != NewEndPointChange.NewEndPointRemoved)
-                        endPoint.Changed += OnEndPointChanged;
-                };
+                AudioFactory.OnEndPointStateChanged += OnEndPointChanged;
             }
             Refresh(null, NewEndPointChange.NewEndPointAdded);
             return true;

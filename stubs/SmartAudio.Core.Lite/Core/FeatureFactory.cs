@@ -40,14 +40,7 @@ namespace SmartAudio.Core.Audio
             _clientManager = clientManager;
             EndPointEnumeratorCore = new AudioEndPointClientEnumerator(audioFactory);
             clientManager.Mediator.MessageSent += OnMessageSent;
-            foreach (CxHDAudioEndPoint endPoint in audioFactory.EndPoints)
-                endPoint.Changed += OnEndPointChanged;
-            audioFactory.OnEndPointChange += (endPoint, change) =>
-            {
-                endPoint.Changed -= OnEndPointChanged;
-                if (change != NewEndPointChange.NewEndPointRemoved)
-                    endPoint.Changed += OnEndPointChanged;
-            };
+            audioFactory.OnEndPointStateChanged += OnEndPointChanged;
             audioFactory.AudioDirector.ModeChanged += OnStreamingModeChanged;
         }
 

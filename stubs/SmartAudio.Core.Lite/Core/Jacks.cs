@@ -161,7 +161,7 @@ namespace SmartAudio.Core.Client
         }
     }
 
-    /// <summary>The jacks of the device, and the same by place; a plug or unplug is told to their clients and listeners.</summary>
+    /// <summary>The jacks of the device, and the same by place; a plug or unplug is told to their clients and listeners on the program's UI thread.</summary>
     public class AudioJackEnumerator : AudioClient
     {
         public AudioJackEnumerator(AudioEndPointClientEnumerator endPointEnumerator, CxHDAudioFactory audioFactory, IClientManager clientManager)
@@ -182,6 +182,12 @@ namespace SmartAudio.Core.Client
 
         private void OnJackChange(CxHDAudioJack jack)
         {
+            var dispatcher = SmartAudio.Core.ClientManager.Instance?.Dispatcher;
+            if (dispatcher != null && !dispatcher.CheckAccess())
+            {
+                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => OnJackChange(jack)));
+                return;
+            }
             var client = AvailableAudioJacks.FirstOrDefault(j => j.Jack == jack);
             if (client == null)
                 return;

@@ -107,6 +107,14 @@ namespace CxHDAudioAPILib
                 RaiseEndPointChange(endPoint, NewEndPointChange.NewEndPointRemoved);
         }
 
+        /// <summary>Raised after a state of any endpoint changed, with the name of what changed.</summary>
+        public event Action<CxHDAudioEndPoint, string> OnEndPointStateChanged;
+
+        internal void RaiseEndPointStateChanged(CxHDAudioEndPoint endPoint, string what)
+        {
+            OnEndPointStateChanged?.Invoke(endPoint, what);
+        }
+
         internal void RaiseEndPointChange(CxHDAudioEndPoint endPoint, NewEndPointChange change)
         {
             if (EnableEvents)
@@ -259,8 +267,10 @@ namespace CxHDAudioAPILib
 
         internal void RaiseChanged(string what)
         {
-            if (Factory == null || Factory.EnableEvents)
-                Changed?.Invoke(this, what);
+            if (Factory != null && !Factory.EnableEvents)
+                return;
+            Changed?.Invoke(this, what);
+            Factory?.RaiseEndPointStateChanged(this, what);
         }
     }
 

@@ -72,6 +72,7 @@ namespace SmartAudio.Core
         public bool _multipleEndpointsAllowed = true;
 
         private OpModes _mode = OpModes.Onboard;
+        private readonly Dictionary<OpModes, int[]> _modes = new Dictionary<OpModes, int[]>();
 
         public bool IsEnhancementsEnabled { get; set; } = true;
         public AudioEndPointClient CurrentEndpoint { get; private set; }
@@ -84,11 +85,16 @@ namespace SmartAudio.Core
             return _mode;
         }
 
-        /// <summary>Switches the mode, loads that mode's slider values and returns the mode now in use.</summary>
+        /// <summary>
+        /// Switches the mode and returns the mode now in use. Each mode keeps its own slider values:
+        /// the current ones are kept for the mode left, and the new mode's are put back.
+        /// </summary>
         public OpModes ChangeOperatingMode(OpModes mode)
         {
+            _modes[_mode] = SliderValues;
             _mode = mode;
-            LoadMode(mode);
+            if (_modes.TryGetValue(mode, out var values))
+                SliderValues = values;
             RefreshSliders();
             return _mode;
         }
@@ -118,12 +124,14 @@ namespace SmartAudio.Core
         {
             IsEnhancementsEnabled = true;
             _mode = OpModes.Onboard;
-            SetDefaults();
+            _modes.Clear();
+            SliderValues = DefaultSliderValues;
             RefreshSliders();
         }
 
-        protected abstract void LoadMode(OpModes mode);
-        protected abstract void SetDefaults();
+        /// <summary>The values of the engine's sliders, in the order of its controls.</summary>
+        protected abstract int[] SliderValues { get; set; }
+        protected abstract int[] DefaultSliderValues { get; }
 
         protected void RefreshSliders()
         {

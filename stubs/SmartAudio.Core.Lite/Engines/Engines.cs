@@ -105,7 +105,6 @@ namespace SmartAudio.DTS
             .Concat(EqControls.Select(name => new SRSAPOControl(name, -150, 150, 0))));
         private static readonly IntelDspApo Intel = new IntelDspApo();
         private static DTSClient _singleton;
-        private readonly Dictionary<OpModes, int[]> _modes = new Dictionary<OpModes, int[]>();
 
         static DTSClient()
         {
@@ -133,23 +132,15 @@ namespace SmartAudio.DTS
         public SRSAPOControlEnum _cntlEnum2;
         public IntelDspApo _intelDspApo;
 
-        private ISRSAPOControl[] Sliders { get { return new[] { Bass, Treble, Clarity }.Select(Apo.GetControlFromName).ToArray(); } }
+        private SRSAPOControl[] Sliders { get { return new[] { Bass, Treble, Clarity }.Select(name => (SRSAPOControl)Apo.GetControlFromName(name)).ToArray(); } }
 
-        /// <summary>Each mode keeps its own slider values: the current ones are kept, the new mode's put in the controls.</summary>
-        protected override void LoadMode(OpModes mode)
+        protected override int[] SliderValues
         {
-            _modes[GetCurrentOpMode()] = Sliders.Select(c => c.Value).ToArray();
-            if (_modes.TryGetValue(mode, out var values))
-                for (int i = 0; i < values.Length; i++)
-                    Sliders[i].Value = values[i];
+            get { return Sliders.Select(c => c.Value).ToArray(); }
+            set { for (int i = 0; i < value.Length; i++) Sliders[i].Value = value[i]; }
         }
 
-        protected override void SetDefaults()
-        {
-            _modes.Clear();
-            foreach (SRSAPOControl control in Sliders)
-                control.Value = control.DefaultValue;
-        }
+        protected override int[] DefaultSliderValues { get { return Sliders.Select(c => c.DefaultValue).ToArray(); } }
     }
 
     public class DTSEqualizer : AudioEqualizer
@@ -197,7 +188,6 @@ namespace SmartAudio.SoundResearch
         public static bool Installed = false;
         private static SoundResearchClient _singleton;
         private readonly SRControl[] _controls;
-        private readonly Dictionary<OpModes, int[]> _modes = new Dictionary<OpModes, int[]>();
 
         public SoundResearchClient(SmartAudio.Core.GlobalDefinitions.RenderEndpointType endpointType)
         {
@@ -239,20 +229,13 @@ namespace SmartAudio.SoundResearch
             ClientManager.Instance?.Mediator.NotifyColleagues(Messages.SliderUpdate);
         }
 
-        protected override void LoadMode(OpModes mode)
+        protected override int[] SliderValues
         {
-            _modes[GetCurrentOpMode()] = _controls.Select(c => c.Value).ToArray();
-            if (_modes.TryGetValue(mode, out var values))
-                for (int i = 0; i < values.Length; i++)
-                    _controls[i].Value = values[i];
+            get { return _controls.Select(c => c.Value).ToArray(); }
+            set { for (int i = 0; i < value.Length; i++) _controls[i].Value = value[i]; }
         }
 
-        protected override void SetDefaults()
-        {
-            _modes.Clear();
-            foreach (var control in _controls)
-                control.Value = 50;
-        }
+        protected override int[] DefaultSliderValues { get { return new[] { 50, 50, 50, 50 }; } }
     }
 
     public class SoundResearchEqualizer : AudioEqualizer
@@ -302,14 +285,12 @@ namespace SmartAudio.Callario
             return Installed;
         }
 
-        protected override void LoadMode(OpModes mode)
+        protected override int[] SliderValues
         {
+            get { return _controls.Select(c => c.Value).ToArray(); }
+            set { for (int i = 0; i < value.Length; i++) _controls[i].Value = value[i]; }
         }
 
-        protected override void SetDefaults()
-        {
-            foreach (var control in _controls)
-                control.Value = 50;
-        }
+        protected override int[] DefaultSliderValues { get { return new[] { 50, 50, 50 }; } }
     }
 }
