@@ -334,7 +334,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                         // stay in step with how the selector numbers saved presets.
                         _dtsPresets.AddUserItem();
                     }
-                    else
+                    else if (newPreset == false)
                         _dtsPresets.UpdateEQ(_listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.CurrentEQProfileID());
                     if( newPreset != null)
                     {

@@ -159,7 +159,7 @@ namespace SmartAudio.Core.Client
     /// the program's UI thread. The
     /// framework tells the pages when the endpoints change (AudioEndPointsChanged) and when the
     /// default playback endpoint changes (AUDIO_ENDPOINT_CHANGED, DefaultEndpointChanged,
-    /// EndpointChange).
+    /// EndpointChange, ReInitAudioEndPointClientEnumerator).
     /// </summary>
     public class AudioEndPointClientEnumerator : SmartAudio.Core.Audio.Endpoints.AudioEndpointEnumerator
     {
@@ -197,10 +197,18 @@ namespace SmartAudio.Core.Client
             return endpoint != null && endpoint.IsHeadphone ? GlobalDefinitions.RenderEndpointType.Headphone : GlobalDefinitions.RenderEndpointType.Speaker;
         }
 
-        /// <summary>Reads the device's endpoints again now.</summary>
+        /// <summary>Reads the device's endpoints again now; the listeners are told only when the endpoints changed.</summary>
         public void RefreshEndPointsSynchronous()
         {
-            Refresh(null, NewEndPointChange.NewEndPointStateChanged);
+            if (Signature() != _signature)
+                Refresh(null, NewEndPointChange.NewEndPointStateChanged);
+        }
+
+        private string _signature;
+
+        private string Signature()
+        {
+            return string.Join("|", AudioFactory.EndPoints.Select(e => e.FriendlyName + e.IsEnabled + e.IsPluggedIn));
         }
 
         /// <summary>The capture endpoints a microphone can be on: the microphones and the line-in.</summary>
@@ -236,6 +244,7 @@ namespace SmartAudio.Core.Client
             ClientManager.Mediator.NotifyColleagues(SmartAudio.Core.Mediator.Messages.AUDIO_ENDPOINT_CHANGED, DefaultRenderEndpoint);
             ClientManager.Mediator.NotifyColleagues(SmartAudio.Core.Mediator.Messages.DefaultEndpointChanged, DefaultRenderEndpoint);
             ClientManager.Mediator.NotifyColleagues(SmartAudio.Core.Mediator.Messages.EndpointChange, DefaultRenderEndpoint);
+            ClientManager.Mediator.NotifyColleagues(SmartAudio.Core.Mediator.Messages.ReInitAudioEndPointClientEnumerator, DefaultRenderEndpoint);
         }
 
         private void Refresh(string deviceId, NewEndPointChange change)
@@ -246,6 +255,7 @@ namespace SmartAudio.Core.Client
                 dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => Refresh(deviceId, change)));
                 return;
             }
+            _signature = Signature();
             _clients.RemoveAll(c => !AudioFactory.EndPoints.Contains(c.EndPoint));
             foreach (CxHDAudioEndPoint endPoint in AudioFactory.EndPoints)
                 if (!_clients.Any(c => c.EndPoint == endPoint))

@@ -1,5 +1,6 @@
 // Stand-in for the framework's feature factory: the mixer settings with the endpoint enumerator that
 // the pages share, and the render client factory.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using CxHDAudioAPILib;
@@ -27,7 +28,8 @@ namespace SmartAudio.Core.Audio
     /// <summary>
     /// The framework's mixer: the endpoint enumerator the pages share, and the framework's part of
     /// the mixer's messages: it carries out the master mute requests, tells the master panels the
-    /// state of their endpoints, tells when the default playback endpoint's mute changed, and when
+    /// state of their endpoints (also when an endpoint's volume changes), tells when the default
+    /// playback endpoint's mute changed, and when
     /// the streaming mode of a stream changes it asks for that stream's defaults (and tells that
     /// the capture effects were set up again).
     /// </summary>
@@ -46,9 +48,14 @@ namespace SmartAudio.Core.Audio
 
         public AudioEndPointClientEnumerator EndPointEnumeratorCore { get; }
 
+        /// <summary>Tells the pages on the program's UI thread, whatever thread the driver or a registry monitor told on.</summary>
         private void Notify(Messages message, object args)
         {
-            _clientManager.Mediator.NotifyColleagues(message, args);
+            var dispatcher = SmartAudio.Core.ClientManager.Instance?.Dispatcher;
+            if (dispatcher != null && !dispatcher.CheckAccess())
+                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => Notify(message, args)));
+            else
+                _clientManager.Mediator.NotifyColleagues(message, args);
         }
 
         private void OnMessageSent(Messages message, object args)
@@ -96,6 +103,9 @@ namespace SmartAudio.Core.Audio
         {
             if (what == "Mute" && endPoint.IsRender && endPoint.DefaultEndPoint)
                 Notify(Messages.DefaultPlaybackMute, endPoint.MasterVolume.Mute);
+            else if (what == "Volume")
+                Notify(endPoint.IsRender ? Messages.NewPlaybackEndpointsMasterVolume : Messages.NewCaptureEndpointsMasterVolume,
+                    MasterState(endPoint.IsRender ? EndPointEnumeratorCore.AvailableRenderEndPoints : EndPointEnumeratorCore.AvailableCaptureEndPoints));
         }
 
         private void OnStreamingModeChanged(CxHDAudioAudioDirectorMode oldMode, CxHDAudioAudioDirectorMode newMode)

@@ -27,7 +27,7 @@ namespace SmartAudio.Core
         public const string GlobalMuteStatusCaptureRegValue = "GlobalMuteStatusCapture";
 
         /// <summary>The headphone volume, in percent, above which the user is asked.</summary>
-        public static uint HeadphoneLimitThreshold = 60;
+        public static uint HeadphoneLimitThreshold = 80;
         /// <summary>Whether the codec is an I2S one (with AudioSmart speakers); this machine's is not.</summary>
         public static bool IsI2SCodecEnabled = false;
         /// <summary>Set while a streaming mode change keeps the endpoints muted.</summary>

@@ -12,6 +12,8 @@ namespace SmartAudio.Core.Client.AudioEnhancement
 {
     public enum OpModes
     {
+        /// <summary>No mode: asking for it keeps the mode in use.</summary>
+        None,
         Onboard,
         VoIP, VOIP = VoIP,
         Speaker, Movie = Speaker,
@@ -91,6 +93,8 @@ namespace SmartAudio.Core
         /// </summary>
         public OpModes ChangeOperatingMode(OpModes mode)
         {
+            if (mode == OpModes.None)
+                mode = _mode;
             _modes[_mode] = SliderValues;
             _mode = mode;
             if (_modes.TryGetValue(mode, out var values))

@@ -41,8 +41,9 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
             try
             {
                 _audioEnhancements.Connect(_listeningExperienceClient);
-                // The mediator passes a bool that enables or greys out the whole equalizer area.
-                ClientManager.Instance.Mediator.Register(Messages.DisableAll, param => ToggleEqualizer((bool)param));
+                // The enhancement panel passes its check box state, which enables or greys out the
+                // whole equalizer area.
+                ClientManager.Instance.Mediator.Register(Messages.AudioEnhancementsEnabled, param => ToggleEqualizer((bool)param));
                 ClientManager.Instance.Mediator.Register(Messages.LanguageChanged, param => LanguageChanged());
 
 
