@@ -64,8 +64,6 @@ namespace SmartAudio.Core
     /// <summary>What the main window keeps about the session.</summary>
     public class GlobalSessionData
     {
-        public double WindowWidth { get; set; }
-        public double WindowHeight { get; set; }
     }
 
     /// <summary>The speakers of the machine, as one property of the program.</summary>

@@ -57,6 +57,16 @@ namespace SmartAudio.Core
         /// <summary>The dispatcher of the thread that made the client manager: the program's UI thread.</summary>
         public Dispatcher Dispatcher { get; }
 
+        /// <summary>Runs the action on the program's UI thread when called on another one; true when it did.</summary>
+        internal static bool RunOnUiThread(Action action)
+        {
+            var dispatcher = Instance?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+                return false;
+            dispatcher.Invoke(DispatcherPriority.Normal, action);
+            return true;
+        }
+
         /// <summary>The culture the program shows its strings in.</summary>
         public string CurrentLocale { get; set; }
 

@@ -249,12 +249,8 @@ namespace SmartAudio.Core.Client
 
         private void Refresh(string deviceId, NewEndPointChange change)
         {
-            var dispatcher = SmartAudio.Core.ClientManager.Instance?.Dispatcher;
-            if (dispatcher != null && !dispatcher.CheckAccess())
-            {
-                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => Refresh(deviceId, change)));
+            if (SmartAudio.Core.ClientManager.RunOnUiThread(() => Refresh(deviceId, change)))
                 return;
-            }
             _signature = Signature();
             _clients.RemoveAll(c => !AudioFactory.EndPoints.Contains(c.EndPoint));
             foreach (CxHDAudioEndPoint endPoint in AudioFactory.EndPoints)

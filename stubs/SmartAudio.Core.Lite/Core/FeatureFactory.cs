@@ -51,10 +51,7 @@ namespace SmartAudio.Core.Audio
         /// <summary>Tells the pages on the program's UI thread, whatever thread the driver or a registry monitor told on.</summary>
         private void Notify(Messages message, object args)
         {
-            var dispatcher = SmartAudio.Core.ClientManager.Instance?.Dispatcher;
-            if (dispatcher != null && !dispatcher.CheckAccess())
-                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => Notify(message, args)));
-            else
+            if (!SmartAudio.Core.ClientManager.RunOnUiThread(() => Notify(message, args)))
                 _clientManager.Mediator.NotifyColleagues(message, args);
         }
 

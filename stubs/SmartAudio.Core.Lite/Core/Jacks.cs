@@ -182,12 +182,8 @@ namespace SmartAudio.Core.Client
 
         private void OnJackChange(CxHDAudioJack jack)
         {
-            var dispatcher = SmartAudio.Core.ClientManager.Instance?.Dispatcher;
-            if (dispatcher != null && !dispatcher.CheckAccess())
-            {
-                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => OnJackChange(jack)));
+            if (SmartAudio.Core.ClientManager.RunOnUiThread(() => OnJackChange(jack)))
                 return;
-            }
             var client = AvailableAudioJacks.FirstOrDefault(j => j.Jack == jack);
             if (client == null)
                 return;

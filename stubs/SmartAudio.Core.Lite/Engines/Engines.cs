@@ -64,8 +64,6 @@ namespace SRS_APO2011_ControllerLib_NET35
             _controls = controls.ToDictionary(c => c.Name);
         }
 
-        public IEnumerable<SRSAPOControl> Controls { get { return _controls.Values; } }
-
         public ISRSAPOControl GetControlFromName(string name)
         {
             if (name == null || !_controls.TryGetValue(name, out var control))
