@@ -124,9 +124,9 @@ namespace SmartAudio.Core
         /// <summary>Restores each module's defaults, in the order they were registered, on the program's UI thread; false when any module fails.</summary>
         public bool RestoreToDefaults()
         {
-            if (!Dispatcher.CheckAccess())
-                return (bool)Dispatcher.Invoke(DispatcherPriority.Normal, new Func<bool>(RestoreToDefaults));
             bool restored = true;
+            if (RunOnUiThread(() => restored = RestoreToDefaults()))
+                return restored;
             foreach (AudioClient module in _modules.ToArray())
                 restored &= module.OnRestoreToDefaults(Settings);
             return restored;
