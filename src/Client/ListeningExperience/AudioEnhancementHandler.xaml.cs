@@ -383,7 +383,8 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             _enhancementClient._sliderBindings._band1Binding.AlternateColor = 2;
             _enhancementClient._sliderBindings._band3Binding.AlternateColor = 2;
             _enhancementClient._sliderBindings._band5Binding.AlternateColor = 2;
-            _enhancementClient._sliderBindings._band7Binding?.AlternateColor = 2;
+            if (_enhancementClient._sliderBindings._band7Binding != null)
+                _enhancementClient._sliderBindings._band7Binding.AlternateColor = 2;
 
             // Bind to the new sliders
             if (EnhancementPlugin.PluginType == EnhancementPlugin.EnhancementType.DTS)
