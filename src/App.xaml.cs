@@ -6,7 +6,10 @@ using SmartAudio.AlreTra.Client.AdvancedSettings;
 using SmartAudio.AlreTra.Client.ListeningExperience;
 using SmartAudio.AlreTra.Client.MixerPage;
 using SmartAudio.AlreTra.Client.RecordingExperience;
+using SmartAudio.Callario;
 using SmartAudio.Core;
+using SmartAudio.DTS;
+using SmartAudio.SoundResearch;
 
 namespace SmartAudio.AlreTra
 {
@@ -45,6 +48,11 @@ namespace SmartAudio.AlreTra
 
             foreach (var client in controller.FeatureEnumerator.Children)
             {
+                // With no enhancement engine on the machine there is no Listening Experience tab;
+                // the main window places the other tabs by that (MainWindow.UpdateLanguage).
+                if (client is ListeningExperienceClient && !CallarioClient.IsCallarioInstalled()
+                    && DTSClient.IsDtsinstalled(GlobalDefinitions.IsI2SCodecEnabled) == 0 && !SoundResearchClient.IsSoundResearchInstalled())
+                    continue;
                 Handler handler = PageHandlers[client.Handler]();
                 handler.Connect(client);
                 mainWindow.MainContainerControl.Items.Add(mainWindow.CreateChildItem(handler));

@@ -3,7 +3,9 @@
 // the mediator and the global objects.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Globalization;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Threading;
 using CxHDAudioAPILib;
@@ -144,9 +146,27 @@ namespace SmartAudio.Core
         public bool OverrideCurrentLocale { get; set; }
     }
 
+    /// <summary>The program's settings file (the appSettings of SmartAudio.AlreTra.exe.config).</summary>
+    public static class SettingsFile
+    {
+        /// <summary>The value of the key, as the default's type; the default where the file has no such key.</summary>
+        public static T Get<T>(string key, T defaultValue)
+        {
+            string value = ConfigurationManager.AppSettings[key];
+            return value == null ? defaultValue : (T)Convert.ChangeType(value, defaultValue == null ? typeof(T) : defaultValue.GetType(), CultureInfo.InvariantCulture);
+        }
+    }
+
     /// <summary>The product configuration: branding and feature switches, as this product sets them.</summary>
     public class Configuration
     {
+        /// <summary>Takes each property from the settings file's key of the same name, where it has one.</summary>
+        public Configuration()
+        {
+            foreach (PropertyInfo property in GetType().GetProperties())
+                property.SetValue(this, SettingsFile.Get(property.Name, property.GetValue(this)));
+        }
+
         public string ApplicationTitle { get; set; } = "Audio Controls";
         public string ApplicationTooltip { get; set; } = "Audio Controls";
         public string DefaultSkin { get; set; } = "SmartAudio.HP.Default";

@@ -76,8 +76,22 @@ namespace SmartAudio.Core.Client
             }
         }
         public bool IsPluggedIN { get { return EndPoint.IsPluggedIn; } }
-        /// <summary>True only the first time the program meets the endpoint after an install.</summary>
-        public bool isFirstExist { get; set; }
+        /// <summary>
+        /// True only the first time the program meets the endpoint after an install: it has no stored
+        /// volume yet (UpdateVolumeRegistry). Asking stores the volume, so the caller's first-run
+        /// defaults apply once.
+        /// </summary>
+        public bool isFirstExist
+        {
+            get
+            {
+                int stored = 0;
+                if (RegistryUtils.ReadInt32(RegistryHive.CurrentUser, GlobalDefinitions.AppMixerKey, FriendlyName + " Volume", ref stored))
+                    return false;
+                UpdateVolumeRegistry(Volume);
+                return true;
+            }
+        }
         public CxRenderDeviceType RenderDeviceType { get { return IsHeadphone ? CxRenderDeviceType.CxRenderDeviceTypeHeadphone : CxRenderDeviceType.CxRenderDeviceTypeSpeaker; } }
         public CxHDMasterVolumeControl MasterVolumeControl { get { return EndPoint.MasterVolume; } }
         public IList<CxHDAudioChannel> AvailableChannels { get { return EndPoint.MasterVolume.Channels; } }

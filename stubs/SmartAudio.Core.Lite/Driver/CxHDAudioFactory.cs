@@ -77,8 +77,8 @@ namespace CxHDAudioAPILib
         }
 
         public bool IsDemoMode { get; set; }
-        /// <summary>Whether the internal microphone is a single (mono) one; this machine's is an array.</summary>
-        public bool IsMonoMic { get; set; }
+        /// <summary>Whether the internal microphone is a single (mono) one, as the settings file says; this machine's is an array.</summary>
+        public bool IsMonoMic { get; set; } = SmartAudio.Core.SettingsFile.Get("CxHDAudioFactory.IsMonoMic", false);
         public bool IsEndpointStateMode { get; set; }
         public bool EnableEvents { get; set; } = true;
         public CxHostOperatingSystemType HostOperatingSystem { get; set; } = CxHostOperatingSystemType.cxWin10;

@@ -1,8 +1,11 @@
 // Stand-in for the sound driver's jacks (CxHDAudioAPILib): each jack has a port, a place on the
 // machine, a type it can be retasked to and a plug state; plugging a jack plugs the endpoint on it.
+// A user plugs and unplugs a jack through its registry value (PlugKey, "Jack <port>": 1 in, 0 out).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Win32;
+using SmartAudio.Core.WinSDKHelpers;
 
 namespace CxHDAudioAPILib
 {
@@ -68,6 +71,27 @@ namespace CxHDAudioAPILib
                 Factory?.RaiseJackChange(this);
             }
         }
+
+        /// <summary>Where the jacks' plug states are, under HKEY_CURRENT_USER.</summary>
+        public const string PlugKey = @"SOFTWARE\SmartAudio\Jacks";
+
+        /// <summary>Takes the plug state of the jack's registry value where it is there, then follows each change of it on the program's UI thread.</summary>
+        internal void FollowRegistry()
+        {
+            string valueName = "Jack " + PortID;
+            int plugged = 0;
+            if (RegistryUtils.ReadInt32(RegistryHive.CurrentUser, PlugKey, valueName, ref plugged))
+                IsPluggedIn = plugged != 0;
+            var monitor = new RegistryMonitor<int>(RegistryHive.CurrentUser, PlugKey, valueName, IsPluggedIn ? 1 : 0);
+            monitor.RegistryKeyChangedEvent += (sender, e) => Plug(((RegistryMonitor<int>.RegistryValueEventArgs)e).valueAfter != 0);
+            monitor.Start();
+        }
+
+        private void Plug(bool pluggedIn)
+        {
+            if (!SmartAudio.Core.ClientManager.RunOnUiThread(() => Plug(pluggedIn)))
+                IsPluggedIn = pluggedIn;
+        }
     }
 
     public partial class CxHDAudioFactory
@@ -91,7 +115,10 @@ namespace CxHDAudioAPILib
                             CxIOJackType.CX_IOJACK_TYPE_EXT_MIC, CxIOJackType.CX_IOJACK_TYPE_LINEIN, CxIOJackType.CX_IOJACK_TYPE_HEADSET),
                     };
                     foreach (var jack in _jacks)
+                    {
                         jack.Factory = this;
+                        jack.FollowRegistry();
+                    }
                 }
                 return _jacks;
             }

@@ -1,6 +1,6 @@
 // Stand-in for the effect engines (DTS through its SRS APO controls and the Intel DSP APO,
-// SoundResearch, Callario) and their equalizers. Which engines the machine has is set here; the
-// controls keep their values in memory for as long as the program runs.
+// SoundResearch, Callario) and their equalizers. Which engines the machine has comes from the
+// program's settings file; the controls keep their values in memory for as long as the program runs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,8 +95,8 @@ namespace SmartAudio.DTS
         public static readonly string[] EqControls = { "SS3D-GEQ 100Hz Gain", "SS3D-GEQ 300Hz Gain", "SS3D-GEQ 1kHz Gain", "SS3D-GEQ 3kHz Gain", "SS3D-GEQ 10kHz Gain" };
 
         /// <summary>Whether the machine has the DTS engine, and the Intel DSP APO beside it.</summary>
-        public static bool Installed = true;
-        public static bool IntelApoPresent = false;
+        public static bool Installed = SettingsFile.Get("DTSClient.Installed", true);
+        public static bool IntelApoPresent = SettingsFile.Get("DTSClient.IntelApoPresent", false);
 
         private static readonly SRSAPOControlEnum Apo = new SRSAPOControlEnum(
             new[] { new SRSAPOControl(Bass, 0, 100, 50), new SRSAPOControl(Treble, 0, 100, 50), new SRSAPOControl(Clarity, 0, 100, 50) }
@@ -183,7 +183,7 @@ namespace SmartAudio.SoundResearch
         }
 
         /// <summary>Whether the machine has the SoundResearch engine.</summary>
-        public static bool Installed = false;
+        public static bool Installed = SettingsFile.Get("SoundResearchClient.Installed", false);
         private static SoundResearchClient _singleton;
         private readonly SRControl[] _controls;
 
@@ -267,7 +267,7 @@ namespace SmartAudio.Callario
         }
 
         /// <summary>Whether the machine has the Callario engine.</summary>
-        public static bool Installed = false;
+        public static bool Installed = SettingsFile.Get("CallarioClient.Installed", false);
 
         private readonly CallarioControl[] _controls = { new CallarioControl { Name = "Bass" }, new CallarioControl { Name = "Center" }, new CallarioControl { Name = "Focus" } };
 
