@@ -44,7 +44,7 @@ namespace SmartAudio.AlreTra
 
             var controller = new ApplicationController();
             controller.Initialize(driver, clientManager);
-            mainWindow.Connect(controller);
+            mainWindow.Connect(controller.FeatureEnumerator);
 
             foreach (var client in controller.FeatureEnumerator.Children)
             {

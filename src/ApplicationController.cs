@@ -147,11 +147,11 @@ namespace SmartAudio.AlreTra
 
             _jackEnumeratorHandler = new JackEnumeratorHandler();
             _jackEnumeratorHandler.Connect(_jackEnumerator);
+            // The Advanced Settings page shows the jack panel in its retasking section.
+            ClientManager.RegisterGlobalObject("JackEnumeratorHandler", _jackEnumeratorHandler, true);
 
             //default eq profile
-            var defaultEqProfile = new SaveEqProfile();
-            _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.PresetDialog = defaultEqProfile;
-            _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.PresetCallback = defaultEqProfile.SetProfileSettings;
+            new SaveEqProfile();
 
             // The localized endpoint culture is stored first, so the refresh that follows uses the
             // current UI culture.

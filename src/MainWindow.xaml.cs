@@ -11,6 +11,7 @@ using SmartAudio.Core.Internal;
 using SmartAudio.DTS;
 using SmartAudio.Core.Interfaces;
 using SmartAudio.AlreTra.Core.Resources.Themes.Templates.Controls;
+using SmartAudio.AlreTra.Client;
 using SmartAudio.AlreTra.Client.ListeningExperience;
 using Mediator = SmartAudio.Core.Mediator;
 
@@ -178,6 +179,16 @@ namespace SmartAudio.AlreTra
         private void _minimize_Click(object sender, RoutedEventArgs e)
         {
             Fire_OnMinimizeWindow(this);
+        }
+
+        /// <summary>
+        /// A click on the branding image opens the About window over this one, with the client this
+        /// window is connected to. The click goes no further, so MoveWindow does not take it.
+        /// </summary>
+        private void _branding_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            e.Handled = true;
+            new AboutSRS((AudioClient)ConnectedObject) { Owner = this }.ShowDialog();
         }
 
         /// <summary>

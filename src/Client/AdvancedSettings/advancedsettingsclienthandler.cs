@@ -130,6 +130,7 @@ namespace SmartAudio.AlreTra.Client.AdvancedSettings
 				}
 
 				stackRetasking.DataContext = IsJackRetaskingSupported;
+				stackRetasking.Children.Add((UIElement)_advancedSettingsClient.ClientManager.GlobalObjects["JackEnumeratorHandler"]);
 				SplitStreamingMode = (SplitStreamMode) _advancedSettingsClient.ClientManager.Configuration.SplitStreamingMode;
 				// This reads the director mode only as a probe. If the COM call throws, the page
 				// falls back to None and no mode controls are initialised.

@@ -69,11 +69,13 @@ namespace SmartAudio.AlreTra.Client.JackHandling
         #region Event Handling
 
         /// <summary>
-        /// Losing focus hides the popup, as its close button does.
+        /// Losing focus re-asserts topmost and reactivates, so the popup stays in front until
+        /// dismissed or committed.
         /// </summary>
         private void Window_Deactivated(object sender, EventArgs e)
         {
-            Visibility = Visibility.Hidden;
+            Topmost = true;
+            Activate();
         }
 
         /// <summary>

@@ -109,11 +109,9 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                     {
                         // RefreshEndPoints runs on every endpoint change, so listeners left by an
                         // earlier master handler are dropped before a new one is built.
-                        ClientManager.Instance.Mediator.UnregisterAll(Messages.DefaultPlaybackVolumesRetrieved);
-                        ClientManager.Instance.Mediator.UnregisterAll(Messages.RenderEndpoints);
-                        ClientManager.Instance.Mediator.UnregisterAll(Messages.MasterAdjustVolume);
-                        ClientManager.Instance.Mediator.UnregisterAll(Messages.MasterAdjustMute);
-                        ClientManager.Instance.Mediator.UnregisterAll(Messages.MuteAll);
+                        ClientManager.Instance.Mediator.UnregisterAll(Messages.NewPlaybackEndpointsMasterVolume);
+                        ClientManager.Instance.Mediator.UnregisterAll(Messages.NewPlaybackMasterMute);
+                        ClientManager.Instance.Mediator.UnregisterAll(Messages.SetGlobalMutePlaybackStatus);
                         MasterEndpointSettingsHandler masterPlaybackHandler = new MasterEndpointSettingsHandler(_mixerPageClient, true,
                             _mixerPageClient.MixerSettings.EndPointEnumeratorCore.RenderEndpointsEnabled == 0);
                         masterPlaybackHandler.Connect(null);
