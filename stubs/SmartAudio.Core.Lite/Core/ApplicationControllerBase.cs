@@ -6,9 +6,9 @@ using SmartAudio.Core.Interfaces;
 
 namespace SmartAudio.Core
 {
-    public enum SmartAudioWindowStyle { DialogWindow, ToolWindow }
+    public enum SmartAudioWindowStyle { DialogWindow }
 
-    public enum SmartAudioWindowState { WindowLoaded, WindowMinimized, WindowClosed }
+    public enum SmartAudioWindowState { WindowLoaded }
 
     /// <summary>The program's controller: it builds the program's clients on the driver and names the main window's handler.</summary>
     public abstract class ApplicationControllerBase
@@ -85,19 +85,9 @@ namespace SmartAudio.Core
         public static AudioFeatureCategory SpeakerCategory { get; } = new AudioFeatureCategory("Speaker", null);
     }
 
-    /// <summary>Says which debug trace of the model to make.</summary>
-    public class DebugTraceDescriptor
+    /// <summary>Says which debug trace of the model to make; the stand-in makes none (ClientManager.DebugTraceDescriptor is null).</summary>
+    public abstract class DebugTraceDescriptor
     {
-        public DebugTraceDescriptor(System.Type traceType)
-        {
-            TraceType = traceType;
-        }
-
-        public System.Type TraceType { get; }
-
-        public object CreateInstance()
-        {
-            return System.Activator.CreateInstance(TraceType);
-        }
+        public abstract object CreateInstance();
     }
 }

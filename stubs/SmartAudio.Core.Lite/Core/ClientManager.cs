@@ -96,8 +96,8 @@ namespace SmartAudio.Core
         public IDictionary<string, object> GlobalObjects { get { return _globalObjects; } }
         public AudioJackEnumerator AudioJackEnumerator { get; set; }
         public ApplicationControllerBase ApplicationController { get; set; }
-        /// <summary>Which debug trace of the model to make; none unless set.</summary>
-        public DebugTraceDescriptor DebugTraceDescriptor { get; set; }
+        /// <summary>Which debug trace of the model to make: none.</summary>
+        public DebugTraceDescriptor DebugTraceDescriptor { get; }
 
         /// <summary>Brings the main window to the front.</summary>
         public void ActivateMainWindow()

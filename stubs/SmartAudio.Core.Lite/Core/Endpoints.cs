@@ -266,7 +266,6 @@ namespace SmartAudio.Core.Client
             if (SmartAudio.Core.ClientManager.RunOnUiThread(() => Refresh(deviceId, change)))
                 return;
             _signature = Signature();
-            _clients.RemoveAll(c => !AudioFactory.EndPoints.Contains(c.EndPoint));
             foreach (CxHDAudioEndPoint endPoint in AudioFactory.EndPoints)
                 if (!_clients.Any(c => c.EndPoint == endPoint))
                 {

@@ -65,7 +65,7 @@ namespace SmartAudio.Core
         MainTab_RecordingExperienceTabName = 2
     }
 
-    public enum MainWindowTabDisplayType { MainTabDisplayType_Default, MainTabDisplayType_Hidden }
+    public enum MainWindowTabDisplayType { MainTabDisplayType_Default }
 
     public enum SkinType { Default, DalmeRixBranded, DalmeRixHpBranded, DalmeRixDefault }
 
@@ -73,7 +73,7 @@ namespace SmartAudio.Core
     /// The main window: a handler window with the tab control that holds the pages. It does not
     /// close or minimize itself; it tells the program, which does.
     /// </summary>
-    public class MainWindowBase : Window
+    public abstract class MainWindowBase : Window
     {
         public MainWindowBase(string handlerName, Rect bounds)
         {
@@ -98,10 +98,7 @@ namespace SmartAudio.Core
         }
 
         /// <summary>The tab that shows a page's handler.</summary>
-        public virtual SmartAudioTabItem CreateChildItem(Handler handler)
-        {
-            return new SmartAudioTabItem { Header = handler.DisplayName, Content = handler };
-        }
+        public abstract SmartAudioTabItem CreateChildItem(Handler handler);
 
         /// <summary>Applies the skin's styles; the styles of the application's resources apply by themselves.</summary>
         public virtual bool OnApplyStyles()

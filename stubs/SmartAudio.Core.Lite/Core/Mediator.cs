@@ -7,19 +7,19 @@ namespace SmartAudio.Core.Mediator
 {
     public enum Messages
     {
-        APO1ControllerChanged, AUDIO_ENDPOINT_CHANGED, ActiveAudioDeviceId, AudioCaptureCaptureRestoreDefaultsByStream,
-        AudioEndPointsChanged, AudioEnhancementsEnabled, CaptureEndpointsEnumerated, CaptureMuteUpdate, CaptureVolumeUpdate,
+        APO1ControllerChanged, AUDIO_ENDPOINT_CHANGED, ActiveAudioDeviceId, AudioEndPointsChanged,
+        AudioEnhancementsEnabled, CaptureEndpointsEnumerated, CaptureMuteUpdate, CaptureVolumeUpdate,
         ChangeSelectedTab, CommEndpointUpdate, DefaultEndpointChanged, DefaultEndpointUpdate, DefaultPlaybackMute,
-        DefaultPlaybackVolumesRetrieved, DisableAll, EQPresetChange, EQProfilesUpdate, EndpointChange,
+        EQPresetChange, EQProfilesUpdate, EndpointChange,
         EndpointCommCheckBoxDisable, EndpointDefaultCheckBoxDisable, EqPreset, EqReset, Event_OverrideCurrentLocaleSet,
         Event_PopUp_DialogUpdate, HeadphoneStateChanged, JackPluggedIn, JackPluggedOut, LanguageChange, LanguageChanged,
-        LanguageUpdated, MainWindowChangeLanguage, MasterAdjustMute, MasterAdjustVolume, MasterCaptureMuteChange,
+        LanguageUpdated, MainWindowChangeLanguage, MasterCaptureMuteChange,
         MasterMuteChange, MasterVolumeDown, MasterVolumeUp, ModeChanged, MuteAll, MuteUpdate,
         NewCaptureEndpointsMasterVolume, NewCaptureMasterMute, NewPlaybackEndpointsMasterVolume, NewPlaybackMasterMute,
         NoiseCancelCapture, NotifyHeadphoneType, NotifySrChanged, ReInitAudioEndPointClientEnumerator,
         RefreshMasterVolumeSlider, RefreshMixerEndpoint, RefreshMute, RefreshRecordingControls,
-        RefreshStreamModeSonicmaster, RenderEndpoints, ResetDefaults, ResetSliders, ResizeOnRefreshEndpoints,
-        RestoreDefaults, RoomCorrection, SPEAKER_CONFIG_CHANGED, SPEAKER_ENH_TEST_TONE, SetCaptureMasterMute,
+        RefreshStreamModeSonicmaster, ResetDefaults, ResetSliders, ResizeOnRefreshEndpoints,
+        RestoreDefaults, SPEAKER_CONFIG_CHANGED, SPEAKER_ENH_TEST_TONE, SetCaptureMasterMute,
         SetFriendly, SetGlobalMuteCaptureStatus, SetGlobalMutePlaybackStatus, SetMasterMute, SetPlaybackMasterMute,
         ShowTrayMessage, SliderUpdate, UpdateCaptureSlider, UpdateClickThroughButton, UpdateEqDropDown,
         UpdatePlaybackSlider, UserChange, UserChangedSlider, VolumeUpdate

@@ -31,7 +31,7 @@ namespace SmartAudio.Core.WinSDKHelpers
         public string _registryValueName { get { return _value; } }
 
         /// <summary>How often the value is read.</summary>
-        public static int PollMilliseconds = 100;
+        private const int PollMilliseconds = 100;
 
         /// <summary>Raised on the monitor's thread with RegistryValueEventArgs.</summary>
         public event EventHandler RegistryKeyChangedEvent;
@@ -64,7 +64,7 @@ namespace SmartAudio.Core.WinSDKHelpers
                 T after = Read();
                 if (!Equals(after, before))
                 {
-                    var args = new RegistryValueEventArgs { valueBefore = before, valueAfter = after };
+                    var args = new RegistryValueEventArgs { valueAfter = after };
                     before = after;
                     RegistryKeyChangedEvent?.Invoke(this, args);
                 }
@@ -91,7 +91,6 @@ namespace SmartAudio.Core.WinSDKHelpers
 
         public class RegistryValueEventArgs : EventArgs
         {
-            public T valueBefore;
             public T valueAfter;
         }
     }

@@ -7,16 +7,16 @@ using System.Linq;
 
 namespace CxHDAudioAPILib
 {
-    public enum CxHostOperatingSystemType { cxXP32, cxVista32, cxVista64, cxWin7, cxWin10 }
+    public enum CxHostOperatingSystemType { cxXP32, cxWin10 }
 
-    public enum NewEndPointChange { NewEndPointAdded, NewEndPointRemoved, NewEndPointStateChanged }
+    public enum NewEndPointChange { NewEndPointAdded, NewEndPointStateChanged }
 
     public enum CxSpeakerConfigType
     {
         UNKNOWN_SPEAKER,
         STEREO_SPEAKER, CxSpeakerConfigType_Stereo = STEREO_SPEAKER, cxStereo = STEREO_SPEAKER,
         QUADRAPHONIC_SPEAKER, CxSpeakerConfigType_Quad = QUADRAPHONIC_SPEAKER, cxQuad = QUADRAPHONIC_SPEAKER,
-        SPEAKER_5POINT1, CxSpeakerConfigType_Surround51PlusRemap = SPEAKER_5POINT1, cxSurround51PlusRemap = SPEAKER_5POINT1,
+        SPEAKER_5POINT1, cxSurround51PlusRemap = SPEAKER_5POINT1,
         SPEAKER_7POINT1, cxSurround71PlusRemap = SPEAKER_7POINT1
     }
 
@@ -33,9 +33,9 @@ namespace CxHDAudioAPILib
 
     public enum CxBitsPerSample { CxBitsPerSample_16, CxBitsPerSample_24, CxBitsPerSample_32 }
 
-    public enum CxSamplesPerSecond { CxSamplesPerSecond_11025, CxSamplesPerSecond_44100, CxSamplesPerSecond_48000, CxSamplesPerSecond_96000 }
+    public enum CxSamplesPerSecond { CxSamplesPerSecond_11025, CxSamplesPerSecond_44100, CxSamplesPerSecond_48000 }
 
-    public enum CxRenderDeviceType { CxRenderDeviceTypeSpeaker, CxRenderDeviceTypeHeadphone, Headphones = CxRenderDeviceTypeHeadphone, CxRenderDeviceTypeLineOut }
+    public enum CxRenderDeviceType { CxRenderDeviceTypeSpeaker, CxRenderDeviceTypeHeadphone, Headphones = CxRenderDeviceTypeHeadphone }
 
     public enum CxHDAudioAudioDirectorMode
     {
@@ -86,12 +86,11 @@ namespace CxHDAudioAPILib
         public CxHDAudioVoiceEffects VoiceEffects { get; }
         public CxHDAudioAudioDirector AudioDirector { get; }
         public CxHDAudioDefaults Defaults { get; } = new CxHDAudioDefaults();
-        public string LocalizedEndpointCulture { get; private set; }
 
         /// <summary>The device's endpoints, in the order the driver reports them.</summary>
         public IList<CxHDAudioEndPoint> EndPoints { get { return _endPoints.AsReadOnly(); } }
 
-        /// <summary>Raised when an endpoint comes, goes or changes its state, as the driver's device notification.</summary>
+        /// <summary>Raised when an endpoint comes or changes its state, as the driver's device notification.</summary>
         public event Action<CxHDAudioEndPoint, NewEndPointChange> OnEndPointChange;
 
         public void Add(CxHDAudioEndPoint endPoint)
@@ -99,12 +98,6 @@ namespace CxHDAudioAPILib
             endPoint.Factory = this;
             _endPoints.Add(endPoint);
             RaiseEndPointChange(endPoint, NewEndPointChange.NewEndPointAdded);
-        }
-
-        public void Remove(CxHDAudioEndPoint endPoint)
-        {
-            if (_endPoints.Remove(endPoint))
-                RaiseEndPointChange(endPoint, NewEndPointChange.NewEndPointRemoved);
         }
 
         /// <summary>Raised after a state of any endpoint changed, with the name of what changed.</summary>
@@ -134,9 +127,9 @@ namespace CxHDAudioAPILib
             isDisableMultiStreamCaptureMode = isDisableMultiStreamPlaybackMode = false;
         }
 
+        /// <summary>Names the endpoints in the culture stored (RegistryUtils.SetLocalizedEP); this device's names are English only.</summary>
         public void RefreshLocalizedEndpointNames()
         {
-            LocalizedEndpointCulture = SmartAudio.Core.WinSDKHelpers.RegistryUtils.GetLocalizedEP();
         }
 
         public CxHDAudioEndPoint FindEndPoint(string name)

@@ -12,15 +12,15 @@ namespace CxHDAudioAPILib
     public enum CxJackPluginStatus
     {
         cxPluggedOut, CX_JACK_UNPLUGGED = cxPluggedOut,
-        cxPluggedIn, CX_JACK_PLUGGEDIN = cxPluggedIn
+        cxPluggedIn
     }
 
     public enum CxIOJackType
     {
-        CxIOJackType_Internal, CX_IOJACK_TYPE_INTERNAL = CxIOJackType_Internal,
+        CxIOJackType_Internal,
         CX_IOJACK_TYPE_HEADPHONE, CX_IOJACK_TYPE_HEADSET, CX_IOJACK_TYPE_EXT_MIC, CX_IOJACK_TYPE_BT_MICIN,
         CX_IOJACK_TYPE_LINEIN, CX_IOJACK_TYPE_LINEOUT, CX_IOJACK_TYPE_FRONT_SPEAKERS, CX_IOJACK_TYPE_CENTER_SPEAKERS,
-        CX_IOJACK_TYPE_REAR_SPEAKERS, CX_IOJACK_TYPE_EMPTY
+        CX_IOJACK_TYPE_REAR_SPEAKERS
     }
 
     /// <summary>One jack of the device.</summary>

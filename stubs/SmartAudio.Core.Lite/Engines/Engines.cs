@@ -75,16 +75,13 @@ namespace SRS_APO2011_ControllerLib_NET35
 
 namespace SmartAudio.DTS
 {
-    public enum DTSStatus { DTS_STATUS_OK, DTS_STATUS_INT, DTS_STATUS_ERROR }
+    public enum DTSStatus { DTS_STATUS_OK, DTS_STATUS_INT }
 
-    /// <summary>The Intel DSP APO, which takes the DTS values by control name.</summary>
+    /// <summary>The Intel DSP APO, which takes the DTS values by control name; nothing reads them back.</summary>
     public class IntelDspApo
     {
-        public Dictionary<string, int> Properties { get; } = new Dictionary<string, int>();
-
         public void set_Property(string name, int index, int value)
         {
-            Properties[name] = value;
         }
     }
 
@@ -173,12 +170,6 @@ namespace SmartAudio.SoundResearch
     {
         public class SRControl
         {
-            public SRControl(SoundResearchValues.SliderType type)
-            {
-                Type = type;
-            }
-
-            public SoundResearchValues.SliderType Type { get; }
             public int Value { get; set; } = 50;
         }
 
@@ -191,7 +182,7 @@ namespace SmartAudio.SoundResearch
         {
             _singleton = this;
             _isHeadphone = endpointType == SmartAudio.Core.GlobalDefinitions.RenderEndpointType.Headphone;
-            _controls = Enum.GetValues(typeof(SoundResearchValues.SliderType)).Cast<SoundResearchValues.SliderType>().Select(t => new SRControl(t)).ToArray();
+            _controls = Enum.GetValues(typeof(SoundResearchValues.SliderType)).Cast<SoundResearchValues.SliderType>().Select(t => new SRControl()).ToArray();
             _sliderBass = new EnhancementSlider(_controls[0]);
             _sliderCenter = new EnhancementSlider(_controls[1]);
             _sliderFocus = new EnhancementSlider(_controls[2]);
@@ -262,14 +253,13 @@ namespace SmartAudio.Callario
     {
         public class CallarioControl
         {
-            public string Name;
             public int Value = 50;
         }
 
         /// <summary>Whether the machine has the Callario engine.</summary>
         public static bool Installed = SettingsFile.Get("CallarioClient.Installed", false);
 
-        private readonly CallarioControl[] _controls = { new CallarioControl { Name = "Bass" }, new CallarioControl { Name = "Center" }, new CallarioControl { Name = "Focus" } };
+        private readonly CallarioControl[] _controls = { new CallarioControl(), new CallarioControl(), new CallarioControl() };
 
         public CallarioClient()
         {

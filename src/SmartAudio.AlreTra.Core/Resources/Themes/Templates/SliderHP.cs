@@ -6,13 +6,8 @@ namespace SmartAudio.AlreTra.Core.Resources.Themes.Templates
     /// </summary>
     public static class SliderHP
     {
-        public static string Skin { get; private set; }
-        public static bool UseSkinTheme2 { get; private set; }
-
         public static void LoadSliderImages(string defaultSkin, bool useSkinTheme2)
         {
-            Skin = defaultSkin;
-            UseSkinTheme2 = useSkinTheme2;
         }
     }
 }
