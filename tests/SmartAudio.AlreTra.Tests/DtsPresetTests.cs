@@ -1,5 +1,7 @@
+using CxHDAudioAPILib;
 using Microsoft.Win32;
 using SmartAudio.AlreTra.Client.ListeningExperience;
+using SmartAudio.Core;
 using Xunit;
 
 namespace SmartAudio.AlreTra.Tests
@@ -13,7 +15,10 @@ namespace SmartAudio.AlreTra.Tests
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Callario", false);
             Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\Callario", false);
             DtsEqualizerClient._hive = RegistryHive.LocalMachine;
+            _clientManager = new ClientManager(new CxHDAudioFactory());
         }
+
+        private readonly ClientManager _clientManager;
 
         private static void StorePreset(RegistryKey hive, int id, string name, int gain)
         {
@@ -22,7 +27,7 @@ namespace SmartAudio.AlreTra.Tests
                 key.SetValue("ProfileID", id);
                 key.SetValue("ProfileName", name);
             }
-            for (int band = 1; band <= 5; band++)
+            for (int band = 1; band <= 10; band++)
                 using (var key = hive.CreateSubKey(Presets + id + @"\Band" + band))
                     key.SetValue("Gainx1001", gain);
         }
@@ -50,6 +55,15 @@ namespace SmartAudio.AlreTra.Tests
             DtsEqualizerClient.WriteSliderRegKey(7, "3", true);
 
             Assert.Equal(new[] { 0, 0, 7, 0, 0 }, new DtsEqualizerClient(15)._dtsEq);
+        }
+
+        [Fact]
+        public void TenBandModeReadsTenBands()
+        {
+            StorePreset(Registry.LocalMachine, 1, "Rock", 60);
+            _clientManager.Configuration.EnableISST10Bands = true;
+
+            Assert.Equal(new[] { 6, 6, 6, 6, 6, 6, 6, 6, 6, 6 }, new DtsEqualizerClient(1)._dtsEq);
         }
     }
 }

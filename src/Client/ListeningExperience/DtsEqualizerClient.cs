@@ -6,7 +6,8 @@ using SmartAudio.Core.WinSDKHelpers;
 namespace SmartAudio.AlreTra.Client.ListeningExperience
 {
     /// <summary>
-    /// Reads one equalizer preset from the registry: its profile id, name and five band gains.
+    /// Reads one equalizer preset from the registry: its profile id, name and five band gains (ten
+    /// in the engine equalizer's 10-band mode).
     /// </summary>
     public class DtsEqualizerClient
     {
@@ -18,7 +19,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 
         private string _profileName = string.Empty;
         private int _profileId = -1;
-        private const int _FrequencyCount = 5;
+        private readonly int _FrequencyCount = SmartAudio.Core.ClientManager.Instance != null && SmartAudio.Core.ClientManager.Instance.Configuration.EnableISST10Bands ? 10 : 5;
 
         public int ProfileId
         {

@@ -425,13 +425,19 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.PresetCallback = presetDialog.SetProfileSettings;
 
                 bool? dialogResult = _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.OnEQSaveSettings();
-                // A null or false result means the dialog was cancelled, so the list is reloaded
-                // only on true.
-                if ((dialogResult.HasValue) && (dialogResult.Value == true))
+                // A null result means the dialog was cancelled; true added a preset, and false
+                // replaced the one of that name, which is read again.
+                if (dialogResult.HasValue)
                 {
                     // Presets are reloaded before the dropdown is rebuilt, so the new preset
                     // appears in the same order as _presetList.
-                    _srPresets.AddUserItem();
+                    if (dialogResult.Value == true)
+                        _srPresets.AddUserItem();
+                    else
+                        _srPresets.UpdateEQ(_listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.CurrentEQProfileID());
+                    // The rebuilt list has no Custom entry, so the selector and the map drop it too.
+                    _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.RemoveItem(HpLocalizableStrings.NamedStrings.Custom);
+                    _listeningExperienceClient.GalmerexRenderClient._EQProfileMap.Remove(HpLocalizableStrings.NamedStrings.Custom);
                     UpdateEqProfilesDropdown();
                 }
             }

@@ -213,7 +213,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                 {
                     if (handler._boost != null)
                     {
-                        handler.MasteVolumeControl.Boost = RestoreDefaultsClient.DefGainSettings;
+                        handler.MasteVolumeControl.Boost = RestoreDefaultsClient.DefGainSettings * handler._boost.BoostStep;
                         SmartAudioLog.Log("SmartAudio.AlreTra.Client.MixerPage.I2CSettingsHandler.RestoreEndpointDefaults()", Severity.Info, "boost = " + handler.MasteVolumeControl.Boost + " Endpoint=" + handler.AudioEndPointItem.DisplayName);
                     }
                 }

@@ -58,7 +58,6 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                                 0
                         );
                     _playbackMonitor.RegistryKeyChangedEvent += OnPlaybackMuteRegistryKeyChanged;
-                    _playbackMonitor.Start();
 
                     //Monitor Global Mute Playback Registry Key
                     _globalMuteMonitor = new RegistryMonitor<int>(
@@ -68,7 +67,6 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                                 0
                         );
                     _globalMuteMonitor.RegistryKeyChangedEvent += OnGlobalMuteRegistryKeyChanged;
-                    _globalMuteMonitor.Start();
                 }
 
                 // Make sure the default playback device mute state can be read before
@@ -214,6 +212,10 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                 // Setup errors are only logged; Connect returns true either way.
                 _mixerPageClient.MixerSettings.EndPointEnumeratorCore.OnRefreshEndpoints +=
                         EndPointEnumerator_OnRefreshEndpoints;
+                // The key monitors answer only once a client is connected; the compact layout
+                // leaves this handler unconnected.
+                _playbackMonitor?.Start();
+                _globalMuteMonitor?.Start();
                 RefreshEndPoints();
             }
             catch (Exception e)

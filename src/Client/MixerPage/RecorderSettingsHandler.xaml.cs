@@ -44,7 +44,6 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                     _captureMonitor = new RegistryMonitor<int>(RegistryHive.LocalMachine,
                         GlobalDefinitions.AppMicTrayKey, GlobalDefinitions.MuteCaptureRegValue);
                     _captureMonitor.RegistryKeyChangedEvent += OnCaptureMuteRegistryKeyChanged;
-                    _captureMonitor.Start();
 
                     // Watches the stored global capture mute, so a change written from elsewhere
                     // reaches the master mute.
@@ -52,7 +51,6 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                         GlobalDefinitions.AppMixerKey, GlobalDefinitions.GlobalMuteCaptureRegValue);
 
                     _globalMuteMonitor.RegistryKeyChangedEvent += OnGlobalMuteRegistryKeyChanged;
-                    _globalMuteMonitor.Start();
                 }
             }
             catch (Exception ex)
@@ -217,6 +215,10 @@ namespace SmartAudio.AlreTra.Client.MixerPage
 
                 _mixerPageClient.MixerSettings.EndPointEnumeratorCore.OnRefreshEndpoints +=
                     EndPointEnumerator_OnRefreshEndpoints;
+                // The key monitors answer only once a client is connected; the compact layout
+                // leaves this handler unconnected.
+                _captureMonitor?.Start();
+                _globalMuteMonitor?.Start();
             }
             catch (Exception ex)
             {
