@@ -47,11 +47,8 @@ namespace SmartAudio.Core
     /// <summary>A window that shows a client once it is connected to it.</summary>
     public class WindowHandler : Window
     {
-        public object ConnectedObject { get; private set; }
-
         public virtual bool Connect(object objectToConnect)
         {
-            ConnectedObject = objectToConnect;
             return true;
         }
 
@@ -71,10 +68,8 @@ namespace SmartAudio.Core
     {
         public SpeakerProperty(CxHDAudioFactory audioFactory)
         {
-            AudioFactory = audioFactory;
         }
 
-        public CxHDAudioFactory AudioFactory { get; }
         public AudioFeatureCategory Category { get; set; }
     }
 
@@ -82,7 +77,7 @@ namespace SmartAudio.Core
     public static class AudioFeatureCategoryEnumerator
     {
         public static AudioFeatureCategory MainAudioCategory { get; set; }
-        public static AudioFeatureCategory SpeakerCategory { get; } = new AudioFeatureCategory("Speaker", null);
+        public static AudioFeatureCategory SpeakerCategory { get; } = new AudioFeatureCategory();
     }
 
     /// <summary>Says which debug trace of the model to make; the stand-in makes none (ClientManager.DebugTraceDescriptor is null).</summary>

@@ -67,7 +67,6 @@ namespace SmartAudio.Core
         public CxAudioFeatureFactory AudioFeatureFactory { get; }
         public bool IsRootItem { get; set; }
         public string HeaderText { get; set; }
-        public AudioFeatureCategory Category { get; set; }
 
         /// <summary>The name of the page handler that shows this client: its own name with "Client" made "Page".</summary>
         public virtual string Handler
@@ -79,20 +78,11 @@ namespace SmartAudio.Core
     /// <summary>A category that pages are filed under.</summary>
     public class AudioFeatureCategory
     {
-        public AudioFeatureCategory(string name, CxHDAudioFactory audioFactory)
-        {
-            Name = name;
-            AudioFactory = audioFactory;
-        }
-
-        public string Name { get; }
-        public CxHDAudioFactory AudioFactory { get; }
     }
 
     public class MainCategory : AudioFeatureCategory
     {
         public MainCategory(CxHDAudioFactory audioFactory)
-            : base("Main", audioFactory)
         {
         }
     }
@@ -112,7 +102,6 @@ namespace SmartAudio.Core
         public void AddChildItem(AudioFeatureClientModule module, bool initialize, IClientManager clientManager, AudioFeatureCategory category, bool isHidden)
         {
             module.ClientManager = clientManager;
-            module.Category = category;
             clientManager.RegisterModule(module);
             _children.Add(module);
             if (initialize)

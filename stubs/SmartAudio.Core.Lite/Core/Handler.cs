@@ -13,13 +13,10 @@ namespace SmartAudio.Core
         {
         }
 
+        /// <summary>The name is the one by which the framework finds this handler (AvailableHandlers).</summary>
         public Handler(string handlerName)
         {
-            HandlerName = handlerName;
         }
-
-        /// <summary>The name by which the framework finds this handler.</summary>
-        public string HandlerName { get; }
 
         /// <summary>The text of the tab that shows this handler.</summary>
         public string DisplayName { get; set; }
@@ -52,8 +49,6 @@ namespace SmartAudio.Core
     /// <summary>The main window, as the framework knows it.</summary>
     public interface IMainWindow
     {
-        bool Connect(object objectToConnect);
-        SmartAudioTabItem CreateChildItem(Handler handler);
     }
 
     /// <summary>The tabs of the main window, by place.</summary>
@@ -77,14 +72,12 @@ namespace SmartAudio.Core
     {
         public MainWindowBase(string handlerName, Rect bounds)
         {
-            HandlerName = handlerName;
             Left = bounds.Left;
             Top = bounds.Top;
             Width = bounds.Width;
             Height = bounds.Height;
         }
 
-        public string HandlerName { get; }
         public TabControl MainContainerControl { get; set; }
         public object ConnectedObject { get; private set; }
 

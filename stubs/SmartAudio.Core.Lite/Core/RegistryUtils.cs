@@ -43,13 +43,6 @@ namespace SmartAudio.Core.WinSDKHelpers
             WriteString(RegistryHive.CurrentUser, LocalizedEPKey, LocalizedEPValue, cultureName);
         }
 
-        public static string GetLocalizedEP()
-        {
-            string culture = null;
-            ReadString(RegistryHive.CurrentUser, LocalizedEPKey, LocalizedEPValue, ref culture);
-            return culture;
-        }
-
         private static object Read(RegistryHive hive, string key, string value)
         {
             using (RegistryKey baseKey = RegistryKey.OpenBaseKey(hive, RegistryView.Default))

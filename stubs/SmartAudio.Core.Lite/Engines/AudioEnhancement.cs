@@ -77,7 +77,6 @@ namespace SmartAudio.Core
         private readonly Dictionary<OpModes, int[]> _modes = new Dictionary<OpModes, int[]>();
 
         public bool IsEnhancementsEnabled { get; set; } = true;
-        public AudioEndPointClient CurrentEndpoint { get; private set; }
         public bool IsMusicMode { get { return _mode == OpModes.Onboard; } }
         public bool IsVoiceMode { get { return _mode == OpModes.VoIP || _mode == OpModes.VoIPMultipleVoices; } }
         public bool IsMovieMode { get { return _mode == OpModes.Speaker; } }
@@ -111,7 +110,6 @@ namespace SmartAudio.Core
         /// <summary>Works on this endpoint from now on; a change between speakers and headphones is told to the equalizer pages.</summary>
         public void ChangeCurrentEndpoint(AudioEndPointClient endpoint)
         {
-            CurrentEndpoint = endpoint;
             bool isHeadphone = endpoint != null && endpoint.IsHeadphone;
             RefreshSliders();
             if (isHeadphone == _isHeadphone)

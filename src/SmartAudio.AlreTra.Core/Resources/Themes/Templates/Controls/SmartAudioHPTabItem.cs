@@ -15,7 +15,6 @@ namespace SmartAudio.AlreTra.Core.Resources.Themes.Templates.Controls
     /// </summary>
     public static class AlternateColor
     {
-        public const int Default = 0;
         public const int Teal = 5;
     }
 }
