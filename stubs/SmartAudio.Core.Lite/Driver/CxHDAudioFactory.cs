@@ -72,7 +72,8 @@ namespace CxHDAudioAPILib
             AudioDirector = new CxHDAudioAudioDirector();
             Add(new CxHDAudioEndPoint("Speakers", "Speakers", CxEndPointKind.Speakers) { DefaultEndPoint = true, DefaultCommEndPoint = true });
             Add(new CxHDAudioEndPoint("Headphones", "Headphones", CxEndPointKind.Headphones));
-            Add(new CxHDAudioEndPoint("Microphone Array", "Mic", CxEndPointKind.Microphone) { DefaultEndPoint = true, DefaultCommEndPoint = true });
+            Add(new CxHDAudioEndPoint("Microphone Array", "Mic", CxEndPointKind.Microphone) { DefaultEndPoint = true, DefaultCommEndPoint = true,
+                SmartSsp = IsMonoMic ? CxAudioSmartSSPStatus.CX_SMARTSSP_MONO_MIC_PF : CxAudioSmartSSPStatus.CX_SMARTSSP_ONLY_MY_VOICE });
             Add(new CxHDAudioEndPoint("External Microphone", "Ext Mic", CxEndPointKind.ExternalMicrophone));
         }
 
