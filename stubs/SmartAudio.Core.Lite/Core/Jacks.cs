@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using CxHDAudioAPILib;
 using SmartAudio.Core.Interfaces;
 using SmartAudio.Core.Mediator;
@@ -139,7 +140,7 @@ namespace SmartAudio.Core.Client
             get { return IsJackRetaskable ? AudioJackInformationOrientation.Vertical : AudioJackInformationOrientation.Horizontal; }
         }
 
-        /// <summary>The jack's picture: a blank placeholder of icon size.</summary>
+        /// <summary>The jack's picture: a blank grey placeholder of icon size, so that its plug state (opacity) shows.</summary>
         public Style JackImageStyle { get { return PlaceholderStyle; } }
         public Style JackTypeImageStyle { get { return PlaceholderStyle; } }
 
@@ -148,6 +149,9 @@ namespace SmartAudio.Core.Client
         private static Style CreatePlaceholderStyle()
         {
             var style = new Style(typeof(Image));
+            var blank = new DrawingImage(new GeometryDrawing(Brushes.Gray, null, new RectangleGeometry(new Rect(0, 0, 32, 32))));
+            blank.Freeze();
+            style.Setters.Add(new Setter(Image.SourceProperty, blank));
             style.Setters.Add(new Setter(FrameworkElement.WidthProperty, 32.0));
             style.Setters.Add(new Setter(FrameworkElement.HeightProperty, 32.0));
             return style;
