@@ -73,9 +73,9 @@ namespace SmartAudio.AlreTra
             get
             {
                 string AudioControl = string.Empty;
-                // Substring(0, 2) throws when the culture name is shorter than two characters. The
-                // invariant culture has an empty name, so it would throw here.
-                switch (CultureInfo.CurrentUICulture.Name.Substring(0, 2))
+                // The name is padded to two characters, so the invariant culture's empty name
+                // takes the default case.
+                switch (CultureInfo.CurrentUICulture.Name.PadRight(2).Substring(0, 2))
                 {
                     case ("en"): AudioControl = "Audio Control"; break;
                     // Plain "zh" and "zh-Hant" both reach this case. For plain "zh",

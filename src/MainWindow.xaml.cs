@@ -61,9 +61,7 @@ namespace SmartAudio.AlreTra
                  for ( Int32 index = 0; index < _mainTab.Items.Count; index++ )
                  {
                    String tabText = ( ( ( SmartAudioHPTabItem ) _mainTab.Items [ index ] ) ).Header.ToString();
-                   // "FontSize = currFontSize" also assigns the window's own FontSize on every
-                   // measurement.
-                   FormattedText txt = new FormattedText ( tabText, Thread.CurrentThread.CurrentCulture, FlowDirection.LeftToRight, new Typeface( GlobalDefinitions.FontFamily ), FontSize = currFontSize, Brushes.White );
+                   FormattedText txt = new FormattedText ( tabText, Thread.CurrentThread.CurrentCulture, FlowDirection.LeftToRight, new Typeface( GlobalDefinitions.FontFamily ), currFontSize, Brushes.White );
                    // Each tab gets its text width plus 35 of padding. Min, max and width are all
                    // pinned to that value, so the tab cannot grow or shrink.
                    Double requiredWidth = txt.Width + ( Double ) _tabPaddingSize;

@@ -107,6 +107,7 @@ namespace SmartAudio.AlreTra.Tests
         [InlineData("zh-TW", "音訊控制項")]
         [InlineData("zh-CN", "音频控件")]
         [InlineData("fr-FR", "Audio Controls")]
+        [InlineData("", "Audio Controls")]
         public void WindowTitleFollowsTheCulture(string culture, string title)
         {
             var previous = Thread.CurrentThread.CurrentUICulture;

@@ -54,7 +54,12 @@ namespace SmartAudio.AlreTra.Tests
 
             DtsEqualizerClient.WriteSliderRegKey(7, "3", true);
 
-            Assert.Equal(new[] { 0, 0, 7, 0, 0 }, new DtsEqualizerClient(15)._dtsEq);
+            var custom = new DtsEqualizerClient(15);
+            Assert.Equal(new[] { 0, 0, 7, 0, 0 }, custom._dtsEq);
+
+            StorePreset(Registry.CurrentUser, 15, "Custom", 7);
+            custom.UpdateEQ();
+            Assert.Equal(new[] { 7, 7, 7, 7, 7 }, custom._dtsEq);
         }
 
         [Fact]

@@ -253,7 +253,7 @@ namespace SmartAudio.AlreTra.Client.JackHandling
 				_bindingDataForSpreading.IsSpreadingEnabled = true;
 				_bindingDataForSpreading.FirePropertyChanged( "IsSpreadingEnabled" );
 
-				SpeakerSetupSelector.FirePropertyChanged( "IsEndpointEnabled" );
+				SpeakerSetupSelector.FirePropertyChanged( "IsEndPointEnabled" );
 				SpeakerSizeSelector.FirePropertyChanged( "IsFeatureEnabled" );
 				SpeakerModelSelector.FirePropertyChanged( "IsFeatureEnabled" );
 			}
@@ -266,9 +266,6 @@ namespace SmartAudio.AlreTra.Client.JackHandling
 				_bindingDataForSpreading.IsSpreadingEnabled = false;
 				_bindingDataForSpreading.FirePropertyChanged( "IsSpreadingEnabled" );
 
-				// This property name is spelled "IsEndPointEnabled", while the enabled handler
-				// uses "IsEndpointEnabled". A binding only reacts to the exact name it listens
-				// for.
 				SpeakerSetupSelector.FirePropertyChanged( "IsEndPointEnabled" );
 				SpeakerSizeSelector.FirePropertyChanged( "IsFeatureEnabled" );
 				SpeakerModelSelector.FirePropertyChanged( "IsFeatureEnabled" );

@@ -86,8 +86,8 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 int numerator = 0;
                 ReadRegInt(@"SOFTWARE\Callario\SAEQ\1\" + ProfileId + @"\Band" + i, "Gainx1001", ref numerator);
 
-                // Unlike the constructor, profiles 14 and 15 are divided by 10 here.
-                if (ProfileId >= 100)
+                // As in the constructor, profiles 14 and 15 keep the raw value.
+                if (ProfileId >= 100 || ProfileId == 14 || ProfileId == 15)
                 {
                     _dtsEq.Add(numerator);
                 }
