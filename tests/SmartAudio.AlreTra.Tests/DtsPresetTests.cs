@@ -2,6 +2,7 @@ using CxHDAudioAPILib;
 using Microsoft.Win32;
 using SmartAudio.AlreTra.Client.ListeningExperience;
 using SmartAudio.Core;
+using SmartAudio.DTS;
 using Xunit;
 
 namespace SmartAudio.AlreTra.Tests
@@ -60,6 +61,34 @@ namespace SmartAudio.AlreTra.Tests
             StorePreset(Registry.CurrentUser, 15, "Custom", 7);
             custom.UpdateEQ();
             Assert.Equal(new[] { 7, 7, 7, 7, 7 }, custom._dtsEq);
+        }
+
+        [Fact]
+        public void EqualizerBandsStoreTheirGainUnderTheirOwnBand()
+        {
+            try
+            {
+                DTSClient.Installed = false;
+                EnhancementPlugin._enhancementType = EnhancementPlugin.EnhancementType.SR;
+                new EqualizerPlugin()._audioEqualizer._sliderBand2.SetVolume(20);
+            }
+            finally
+            {
+                DTSClient.Installed = true;
+                EnhancementPlugin._enhancementType = EnhancementPlugin.EnhancementType.None;
+            }
+            DTSClient.Singleton._cntlEnum2.GetControlFromName("SS3D-GEQ 1kHz Gain").Value = 40;
+            var band3 = new DtsEqSliderBinding();
+            // WPF's default for the int property, which Mono's WindowsBase does not give.
+            band3.SetValue(EqualizerFormats.SliderBinding.SliderValueProperty, 0);
+            band3.Callback("SS3D-GEQ 1kHz Gain", int.MaxValue);
+
+            Assert.Equal(20, Registry.LocalMachine.OpenSubKey(Presets + @"14\Band2").GetValue("Gainx1001"));
+            Assert.Equal(40, Registry.LocalMachine.OpenSubKey(Presets + @"14\Band3").GetValue("Gainx1001"));
+            Assert.Null(Registry.LocalMachine.OpenSubKey(Presets + @"14\Band"));
+
+            band3.Callback("SS3D-GEQ 20kHz Gain", 30);
+            Assert.Equal(0, band3.SliderValue);
         }
 
         [Fact]

@@ -143,11 +143,11 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             #region SliderValue
 
             /// <summary>
-            /// All three properties register AudioEnhancementHandler as owner with no default
+            /// All three properties register SliderBinding as owner with no default
             /// metadata, so the int getters rely on a value having been set first.
             /// </summary>
             public static readonly DependencyProperty SliderValueProperty =
-                DependencyProperty.Register("SliderValue", typeof(int), typeof(AudioEnhancementHandler), null);
+                DependencyProperty.Register("SliderValue", typeof(int), typeof(SliderBinding), null);
 
             public int AlternateColor
             { 
@@ -171,7 +171,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             #region SliderMinimum
 
             public static readonly DependencyProperty SliderMinimumProperty =
-                DependencyProperty.Register("SliderMinimum", typeof(int), typeof(AudioEnhancementHandler), null);
+                DependencyProperty.Register("SliderMinimum", typeof(int), typeof(SliderBinding), null);
 
             public int SliderMinimum
             {
@@ -189,7 +189,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             #region SliderMaximum
 
             public static readonly DependencyProperty SliderMaximumProperty =
-                DependencyProperty.Register("SliderMaximum", typeof(int), typeof(AudioEnhancementHandler), null);
+                DependencyProperty.Register("SliderMaximum", typeof(int), typeof(SliderBinding), null);
             public int SliderMaximum
             {
                 set

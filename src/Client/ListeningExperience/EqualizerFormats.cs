@@ -74,18 +74,14 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 
             #region Fields
 
-            /// <summary>
-            /// All three properties are registered with EqualizerHandlerDts as owner while
-            /// SliderBinding calls GetValue and SetValue on itself.
-            /// </summary>
             public static readonly DependencyProperty SliderValueProperty = DependencyProperty.Register("SliderValue",
-                                                typeof(int), typeof(SmartAudio.AlreTra.Client.ListeningExperience.EqualizerHandlerDts));
+                                                typeof(int), typeof(SliderBinding));
 
             public static readonly DependencyProperty SliderMinimumProperty = DependencyProperty.Register("SliderMinimum",
-                                                typeof(int), typeof(SmartAudio.AlreTra.Client.ListeningExperience.EqualizerHandlerDts));
+                                                typeof(int), typeof(SliderBinding));
 
             public static readonly DependencyProperty SliderMaximumProperty = DependencyProperty.Register("SliderMaximum",
-                                                typeof(int), typeof(SmartAudio.AlreTra.Client.ListeningExperience.EqualizerHandlerDts));
+                                                typeof(int), typeof(SliderBinding));
 
             /// <summary>
             /// swap for color.
@@ -205,6 +201,28 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 			try
 			{
 				_controlName = control as string;
+                // for writing the target regkeys into smartaudio dts client reg.  this is slider numbers 1-5.   the _controlName will contain strings instead.
+                // there are no key 1-5, 6-10 etc. just the _controlName.  so we have to convert the string._controlName image into numbers
+
+                switch (_controlName)
+                {
+                    case "SS3D-GEQ 100Hz Gain":
+                        _band = "1";
+                        break;
+                    case "SS3D-GEQ 300Hz Gain":
+                        _band = "2";
+                        break;
+                    case "SS3D-GEQ 1kHz Gain":
+                        _band = "3";
+                        break;
+                    case "SS3D-GEQ 3kHz Gain":
+                        _band = "4";
+                        break;
+                    case "SS3D-GEQ 10kHz Gain":
+                        _band = "5";
+                        break;
+                }
+
                 #region Populate DSP Values on Load
                 // Skipping the write on int.MaxValue lets the first load show the stored DSP value
                 // without changing it.
@@ -236,38 +254,14 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                     SmartAudioLog.Log("DtsEqSliderBinding.Callback()", Severity.DETAILED_TRACE,
 							"DTS _intelDspApo.set_Property: " + _controlName);
                 }
-
-                // for writing the target regkeys into smartaudio dts client reg.  this is slider numbers 1-5.   the _controlName will contain strings instead.
-                // there are no key 1-5, 6-10 etc. just the _controlName.  so we have to convert the string._controlName image into numbers
-
-                switch (_controlName)
-                {
-                    // The band key is set only after SliderValue was assigned above, so that first
-                    // assignment writes the registry with an empty or old band key.
-                    case "SS3D-GEQ 100Hz Gain":
-                        _band = "1";
-                        break;
-                    case "SS3D-GEQ 300Hz Gain":
-                        _band = "2";
-                        break;
-                    case "SS3D-GEQ 1kHz Gain":
-                        _band = "3";
-                        break;
-                    case "SS3D-GEQ 3kHz Gain":
-                        _band = "4";
-                        break;
-                    case "SS3D-GEQ 10kHz Gain":
-                        _band = "5";
-                        break;
-                }
 			}
 			catch (Exception e)
 			{
-				// On any failure the slider is reset to 0 within -150 to 150; that assignment also
-				// runs the setter and may throw inside the catch.
+				// On any failure the slider is reset to 0 within -150 to 150; the value is set
+				// directly, so the failing control lookup in the setter is not run again.
 				SliderMinimum = -150;
 				SliderMaximum = 150;
-				SliderValue = 0;
+				SetValue(SliderValueProperty, 0);
 				SmartAudioLog.Log("DtsEqSliderBinding.Callback", Severity.ERROR, e);
 			}
 		}
@@ -336,11 +330,6 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 			{
 				_controlName = control as string;
 
-				// int.MaxValue is the "keep the current value" marker here too; otherwise the
-				// setter pushes the value to the SR client and registry.
-				if (newVolume != int.MaxValue)
-					SliderValue = newVolume;
-
 				// On the -50 to 50 slider, 50 is labelled 6dB, for example 25 would show as 3dB.
 				SliderMinimum = -50;
 				SliderMaximum = 50;
@@ -380,6 +369,11 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                         _band = "10";
                         break;
 				}
+
+				// int.MaxValue is the "keep the current value" marker here too; otherwise the
+				// setter pushes the value to the SR client and registry under the band set above.
+				if (newVolume != int.MaxValue)
+					SliderValue = newVolume;
 			}
 			catch (Exception exception)
 			{
