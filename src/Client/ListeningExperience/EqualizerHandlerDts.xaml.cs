@@ -169,6 +169,9 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
         {
             int index = -1;
             comboProfiles.Items.Clear();
+            // The rebuilt list has no Custom entry, so the selector and the map drop it too.
+            _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.RemoveItem(HpLocalizableStrings.NamedStrings.Custom);
+            _listeningExperienceClient.GalmerexRenderClient._EQProfileMap.Remove(HpLocalizableStrings.NamedStrings.Custom);
 
             foreach (DtsEqualizerClient preset in _dtsPresets._presetList)
             {

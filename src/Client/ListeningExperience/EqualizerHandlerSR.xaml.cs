@@ -212,6 +212,9 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             int selectedIndex = -1;
 
             comboProfiles.Items.Clear();
+            // The rebuilt list has no Custom entry, so the selector and the map drop it too.
+            _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.RemoveItem(HpLocalizableStrings.NamedStrings.Custom);
+            _listeningExperienceClient.GalmerexRenderClient._EQProfileMap.Remove(HpLocalizableStrings.NamedStrings.Custom);
             string tempName = "";
             foreach (var item in _srPresets._presetList)
             {
@@ -435,9 +438,6 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                         _srPresets.AddUserItem();
                     else
                         _srPresets.UpdateEQ(_listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.CurrentEQProfileID());
-                    // The rebuilt list has no Custom entry, so the selector and the map drop it too.
-                    _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.RemoveItem(HpLocalizableStrings.NamedStrings.Custom);
-                    _listeningExperienceClient.GalmerexRenderClient._EQProfileMap.Remove(HpLocalizableStrings.NamedStrings.Custom);
                     UpdateEqProfilesDropdown();
                 }
             }
