@@ -245,6 +245,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                 catch (Exception ex)
                 {
                     SmartAudioLog.Log("SmartAudio.AlreTra.Client.MixerPage.MixerPageHandler.RestoreDefaultsInternal()", Severity.Error, ex);
+                    HPSlider._isRestoreDefaults = false;
                 }
             }
         }
@@ -281,14 +282,13 @@ namespace SmartAudio.AlreTra.Client.MixerPage
         }
 
         /// <summary>
-        /// Treats the value as signed and scales it by 0xFFFF. For example, 0xFFFF0000 gives
-        /// 4294901760 - 4294967295 = -65535, then / 65535 = -1.0. 0x00010000 gives 65536 / 65535 ≈
-        /// 1.0000153.
+        /// Treats the value as signed 16.16 fixed point. For example, 0xFFFF0000 gives
+        /// 4294901760 - 4294967296 = -65536, then / 65536 = -1.0. 0x00010000 gives 1.0.
         /// </summary>
         public double ExtractDb(uint dbIn)
         {
-            double db = dbIn >= 0x80000000 ? dbIn - 4294967295.0 : dbIn;
-            db /= 0xFFFF;
+            double db = dbIn >= 0x80000000 ? dbIn - 4294967296.0 : dbIn;
+            db /= 0x10000;
 
             return db;
         }

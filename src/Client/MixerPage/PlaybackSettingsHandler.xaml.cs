@@ -328,10 +328,12 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                      GlobalDefinitions.AppMixerKey,
                      GlobalDefinitions.GlobalMuteStatusPlaybackRegValue,
                      ref globalMute);
-                // Odd values mean mute, as in the hardware button handler.
+                // Odd values mean mute, as in the hardware button handler. The message goes out
+                // on the dispatcher, as the watcher fires off the UI thread.
                 bool bosMute = (((RegistryMonitor<int>.RegistryValueEventArgs)(e)).valueAfter % 2) == 1;
                 if (globalMuteExists && bosMute != Convert.ToBoolean(globalMute))
-                    _mixerPageClient.ClientManager.Mediator.NotifyColleagues(Messages.MuteAll, bosMute);
+                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
+                        _mixerPageClient.ClientManager.Mediator.NotifyColleagues(Messages.MuteAll, bosMute)));
             }
             catch (Exception ex)
             {

@@ -268,14 +268,16 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                 int globalmute = 0;
                 // Compares the new value with the stored mute status and forwards only a real
                 // change, so this handler's own registry writes do not echo back. Nothing is sent
-                // if the read fails.
+                // if the read fails. The message goes out on the dispatcher, as the watcher fires
+                // off the UI thread.
                 bool readData = RegistryUtils.ReadInt32(RegistryHive.LocalMachine, GlobalDefinitions.AppMixerKey, GlobalDefinitions.GlobalMuteStatusCaptureRegValue, ref globalmute);
 
                 bool newGlobalMute = (((((RegistryMonitor<int>.RegistryValueEventArgs)e).valueAfter) % 2) == 1) ? true : false;
 
                 if (readData && newGlobalMute != Convert.ToBoolean(globalmute))
                 {
-                    _mixerPageClient.ClientManager.Mediator.NotifyColleagues(Messages.SetCaptureMasterMute, newGlobalMute);
+                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
+                        _mixerPageClient.ClientManager.Mediator.NotifyColleagues(Messages.SetCaptureMasterMute, newGlobalMute)));
                 }
             }
             catch (Exception ex)
