@@ -64,8 +64,9 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 
         private void EndPointEnumerator_OnRefreshEndpoints(string pwstrDeviceId, NewEndPointChange newState)
         {
-            // This registers one more AudioEndPointsChanged subscription on every endpoint refresh
-            // event, so later notifications call UpdateListeningDevice once for each registration.
+            // The earlier subscriptions are dropped first, so each refresh leaves one
+            // AudioEndPointsChanged subscription and a notification calls UpdateListeningDevice once.
+            ClientManager.Instance.Mediator.UnregisterAll(Mediator.Messages.AudioEndPointsChanged);
             ClientManager.Instance.Mediator.Register(Mediator.Messages.AudioEndPointsChanged, param =>
             {
                 UpdateListeningDevice();
@@ -241,11 +242,11 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 ret = RegistryUtils.ReadInt32(RegistryHive.LocalMachine, GlobalDefinitions.AppSyncKey, "ModeStatus", ref mode);
 
                 // If the registry key does not exist, create it
-                if (!ret)
+                if (!ret && _enhancementClient._audioEnhancement != null)
                 {
                     // When no registry value exists yet, it is seeded from the device's current
-                    // operating mode. Any other mode leaves the registry unwritten until the user
-                    // changes the mode.
+                    // operating mode. Any other mode, or no engine, leaves the registry unwritten
+                    // until the user changes the mode.
                     switch (_enhancementClient._audioEnhancement.GetCurrentOpMode())
                     {
                         // Music
@@ -448,11 +449,10 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                     var isHeadphone = (comboDevice.SelectedItem as Endpoint).displayName == _headphoneName;
                     var name = (comboDevice.SelectedItem as Endpoint).endPointName;
 
-                    // FindIndex returns -1 when no name matches, so adding 1 gives 0 for a miss
-                    // and id is never -1 here; a miss still takes the first branch. Matching uses
-                    // Contains, so the first list entry whose name includes the selected name
-                    // wins.
-                    var id = _enhancementClient._audioEnhancement._endpointNameList.FindIndex(t => t.endPointName.Contains(name)) + 1;
+                    // FindIndex returns -1 when no name matches, so a miss takes the second branch.
+                    // Matching uses Contains, so the first list entry whose name includes the
+                    // selected name wins.
+                    var id = _enhancementClient._audioEnhancement._endpointNameList.FindIndex(t => t.endPointName.Contains(name));
                     if (id != -1)
                     {
                         ClientManager.Instance.Mediator.NotifyColleagues(Mediator.Messages.SetFriendly, AudioEndPointClientEnumerator.DefaultRenderEndpoint);
@@ -554,9 +554,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                                         // Items.Count before the Add below is the index the
                                         // default endpoint will take in the combo box.
                                         defaultIndex = comboDevice.Items.Count;
-                                        // isHeadphone is set only for the default endpoint, but
-                                        // once true it stays true, so every later matched endpoint
-                                        // in this loop also updates _headphoneName.
+                                        // isHeadphone is set only for the default endpoint.
                                         isHeadphone = endpoint.IsHeadphone;
                                         if (ClientManager.Instance.Configuration.HardCodedEndpointNames)
                                         {
@@ -571,7 +569,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                                         }
                                     }
 
-                                    if (endpoint.RenderDeviceType == CxRenderDeviceType.Headphones || isHeadphone)
+                                    if (endpoint.RenderDeviceType == CxRenderDeviceType.Headphones || endpoint.IsHeadphone)
                                     {
                                         _headphoneName = name;
                                     }
