@@ -48,6 +48,7 @@ namespace SmartAudio.AlreTra.Tests
         public void RecordingClientFollowsTheMicrophoneAndWritesOnlyChanges()
         {
             _driver.VoiceEffects.MicrophoneNoiseReduction = true;
+            _driver.VoiceEffects.BeamForming = true;
             var recording = new RecordingExperienceClient(_features);
 
             recording.Initialize();
@@ -61,6 +62,9 @@ namespace SmartAudio.AlreTra.Tests
             recording.NoiseReduction = false;
             Assert.False(_driver.VoiceEffects.MicrophoneNoiseReduction);
             Assert.False(_driver.VoiceEffects.SpeakerNoiseReduction);
+
+            recording.BeamForming = false;
+            Assert.False(_driver.VoiceEffects.BeamForming);
         }
 
         [Fact]

@@ -77,6 +77,7 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
                     _voiceEffects.SpeakerNoiseReduction = _noiseReduction;
                 }
                 _echoCancel = _voiceEffects.AcousticEchoCanceller;
+                _beamForming = _voiceEffects.BeamForming;
             }
             catch (Exception e)
             {
@@ -154,10 +155,6 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
         }
 
 
-        /// <summary>
-        /// _beamForming is never read from the device in Initialize, so it starts as false. Setting
-        /// it to false first therefore writes nothing to the device.
-        /// </summary>
         public bool BeamForming
         {
             get { return _beamForming; }

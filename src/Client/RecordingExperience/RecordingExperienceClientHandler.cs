@@ -272,10 +272,8 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
                     comboDevice.Items.Add(item.EndPoint.ShortName);
                     if (isLineinEnable)
                     {
-                        // In line-in mode the value is overwritten on every item, so the last
-                        // listed item decides it. In the other branch, one external mic is enough
-                        // to keep it true.
-                        microphoneConnected = IsExtMicrophoneConnected(item.CaptureDeviceType);
+                        // In both branches one external mic is enough to keep it true.
+                        microphoneConnected |= IsExtMicrophoneConnected(item.CaptureDeviceType);
                     }
                     else if (item.CaptureDeviceType == CxCaptureDeviceType.CX_CAPTURE_EXT_MIC)
                     {
@@ -871,7 +869,8 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
         }
 
         /// <summary>
-        /// init defaults to true, so every caller in this class also writes the value directly.
+        /// init defaults to true, so every caller in this class writes the value even before the
+        /// monitor exists.
         /// </summary>
         private void UpdateSspRegistry(GlobalDefinitions.SspValues newValue, bool init = true)
         {
@@ -887,7 +886,7 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
             // When init is true, the value is written even if no monitor exists yet. Connect
             // relies on this: it seeds SspStatus before _regMonitorSsp is created, and only this
             // write happens then.
-            if (init)
+            else if (init)
             {
                 RegistryUtils.WriteInt32(Microsoft.Win32.RegistryHive.LocalMachine, GlobalDefinitions.AppSyncKey, "SspStatus", (int)newValue);
             }
