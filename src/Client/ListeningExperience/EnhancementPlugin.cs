@@ -74,8 +74,8 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 }
                 catch (Exception exc)
                 {
-                    // Cleared only here, so a failed Callario start falls through to DTS; a failed
-                    // DTS start leaves a partly built object and skips SoundResearch.
+                    // Cleared here, so a failed Callario start falls through to DTS, as a failed
+                    // DTS start falls through to SoundResearch.
                     _audioEnhancement = null;
                     SmartAudioLog.Log("SmartAudio.SOLVORO.Client.OutputPage.EnhancementPlugin()", Severity.Error, "Failed to initialize Callario", exc);
                 }
@@ -99,6 +99,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 }
                 catch (Exception exc)
                 {
+                    _audioEnhancement = null;
                     SmartAudioLog.Log("SmartAudio.AlreTra.Client.ListeningExperience.AudioEnhancementHandler.Connect()", Severity.Error, "Failed to initialize DTS", exc);
                 }
             }

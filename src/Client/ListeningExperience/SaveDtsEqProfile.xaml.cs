@@ -109,9 +109,11 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
         /// <param name="e">TextChangedEventArgs</param>
         private void _profileName_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Over the length limit the OK button and the entered name keep their previous state.
+            // Over the length limit the OK button is disabled and the entered name keeps its
+            // previous state.
             if (_userPreset.Text.Length > GlobalDefinitions._presetNameLengthLimit)
             {
+                btnOK.IsEnabled = false;
                 return;
             }
             btnOK.IsEnabled = true;

@@ -86,8 +86,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 
         private void _profileName_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Names longer than the limit return early and leave OK in whatever state it already
-            // had.
+            // Names longer than the limit disable OK.
             if (_userPreset.Text.Length <= GlobalDefinitions._presetNameLengthLimit)
             {
                 btnOK.IsEnabled = true;
@@ -113,6 +112,8 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 }
                 _currentProfileSettings.ProfileNameEntered = _userPreset.Text;
             }
+            else
+                btnOK.IsEnabled = false;
         }
     }
 }

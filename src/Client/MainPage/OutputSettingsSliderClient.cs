@@ -176,12 +176,13 @@ namespace SmartAudio.AlreTra.Client.MainPage
                             break;
                     }
 
-                    // Resubscribes only on success; if SetSpeakerConfig throws, the handler stays
-                    // detached and later external format changes no longer refresh the slider.
+                    // Resubscribes here on success; if SetSpeakerConfig throws, the catch does, so
+                    // later external format changes still refresh the slider.
                     AudioEndpointEnumerator.OnDeviceFormatChanged += new SmartAudio.Core.Interfaces.DeviceFormatChangedHandler(audioEndpointEnumerator_OnDeviceFormatChanged);
                 }
                 catch (Exception ex)
                 {
+                    AudioEndpointEnumerator.OnDeviceFormatChanged += new SmartAudio.Core.Interfaces.DeviceFormatChangedHandler(audioEndpointEnumerator_OnDeviceFormatChanged);
                     SmartAudio.Core.SmartAudioLog.Log("SmartAudio.AlreTra.Client.MainPage:CurrentValue {set} ", SmartAudio.Core.Severity.Error, ex);
                 }
             }

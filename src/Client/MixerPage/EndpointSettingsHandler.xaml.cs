@@ -341,7 +341,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                                 SmartAudioLog.Log("SmartAudio.AlreTra.Client.MixerPage.EndpointSettingsHandler.RestoreDefaults()", Severity.Warning, "Exception error setting default volume -> " + AudioEndPointItem.DisplayName, e);
                                 // A second attempt rounds the dB default half away from zero.
                                 // Example: 4.5 becomes 5 and -4.5 becomes -5.
-                                this.VolumeDb = endpoint_defaults > 0 ? Math.Floor(endpoint_defaults + .5) : Math.Floor(endpoint_defaults - .5);
+                                this.VolumeDb = endpoint_defaults > 0 ? Math.Floor(endpoint_defaults + .5) : Math.Ceiling(endpoint_defaults - .5);
                                 SmartAudioLog.Log("SmartAudio..Client.MixerPage.EndpointSettingsHandler.RestoreDefaults()", Severity.Warning, AudioEndPointItem.DisplayName + " Volume reset from " + endpoint_defaults + " dB to " + this.VolumeDb + " dB");
                             }
                             catch (Exception ex)

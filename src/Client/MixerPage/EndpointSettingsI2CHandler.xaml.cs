@@ -84,8 +84,8 @@ namespace SmartAudio.AlreTra.Client.MixerPage
             try
             {
                 base.Connect(objectToConnect);
-                // Throws if the audio client is not an endpoint client; the exception is logged,
-                // but true is still returned.
+                // Throws if the audio client is not an endpoint client; the exception is logged
+                // and false is returned.
                 AudioEndPointItem = AudioClient as AudioEndPointClient;
                 // This reverts the DataContext set while assigning the endpoint, so the slider
                 // binds to the endpoint rather than this handler.
@@ -106,6 +106,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
             catch (Exception ex)
             {
                 SmartAudioLog.Log("SmartAudio.AlreTra.Client.MixerPage.EndpointSettingsI2CHandler.OnInitializeHandler()", Severity.Fatal, "Failed to initialize handler", ex);
+                return false;
             }
 
             return true;

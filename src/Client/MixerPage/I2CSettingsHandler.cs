@@ -49,6 +49,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
             try
             {
                 _renderContainer.Children.Clear();
+                _renderHandler = null;
                 // Only the first enabled playback endpoint is shown, because the loop breaks after
                 // adding it.
                 foreach (IAudioEndPoint endPoint in _mixerPageClient.MixerSettings.EndPointEnumeratorCore.AvailableRenderEndPoints)
@@ -72,6 +73,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                 bool isCaptureEP = false;
                 // Flush out all the elements
                 _captureContainer.Children.Clear();
+                _captureHandler = null;
                 // Only the first recording endpoint that is enabled, is an SSP endpoint and is not
                 // a mixer endpoint gets shown. A failure on one endpoint is logged and the loop
                 // moves on to the next.
@@ -236,7 +238,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                     //This is by a slim chance and has happened in the past when trying to restore 
                     //defaults. In this case adjust the decibel value such that it can be converted
                     //correctly into percentage
-                    handler.VolumeDb = (tempDefaultDB > 0) ? Math.Floor(tempDefaultDB + 0.5) : Math.Floor(tempDefaultDB - 0.5);
+                    handler.VolumeDb = (tempDefaultDB > 0) ? Math.Floor(tempDefaultDB + 0.5) : Math.Ceiling(tempDefaultDB - 0.5);
                     SmartAudioLog.Log("SmartAudio.AlreTra.Client.MixerPage.I2CSettingsHandler.RestoreEndpointDefaults()", Severity.Warning, handler.AudioEndPointItem.DisplayName + " Volume reset from " + defaultVal + " dB to " + handler.VolumeDb + " dB");
                 }
 
