@@ -98,7 +98,7 @@ namespace SmartAudio.AlreTra
             _audioFeatureFactory.RenderClientFactory = new SmartAudio.Core.Client.CnxtRender.CnxtRenderClientFactory();
             _audioFeatureFactory.RenderClientFactory.CreateObjects(clientManager);
             
-            Handler = "Main Window Handler";
+            Handler = AvailableHandlers.MainHandler;
             _smartAudioSettings = clientManager.Settings;
 
             SliderHP.LoadSliderImages(ClientManager.Configuration.DefaultSkin, ClientManager.Configuration.UseSkinTheme2ForSliders);

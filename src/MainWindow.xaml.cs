@@ -26,7 +26,7 @@ namespace SmartAudio.AlreTra
         private const Int32 _tabPaddingSize = 35;
         private const Int32 _maxTabSizeTotal = 761;
         public MainWindow()
-            : base( "Main Window Handler", new Rect( 0, 0, 776, 560 ) )
+            : base( AvailableHandlers.MainHandler, new Rect( 0, 0, 776, 560 ) )
         {
             InitializeComponent();
             MainContainerControl = _mainTab;

@@ -16,7 +16,7 @@ namespace SmartAudio.AlreTra.Client.AdvancedSettings
 		public CxHDAudioAPILib.CxHDAudioFactory _audioFactory;
 
 		public AdvancedSettingsClient(CxAudioFeatureFactory audioFactory)
-			: base("Advanced Settings Client", audioFactory)
+			: base(AvailableClientModules.AdvancedSettingsClient, audioFactory)
 		{
 			IsRootItem = true;
 			HeaderText = Localization.Properties.Resources.SA_AdvancedSettings;

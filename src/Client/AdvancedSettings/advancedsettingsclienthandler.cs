@@ -74,7 +74,7 @@ namespace SmartAudio.AlreTra.Client.AdvancedSettings
 		#endregion
 		
 		public AdvancedSettingsClientHandler()
-			: base("Advanced Settings Page")
+			: base(AvailableHandlers.AdvancedSettingsPage)
 		{
 			try
 			{

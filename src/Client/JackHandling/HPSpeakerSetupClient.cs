@@ -14,7 +14,7 @@ namespace SmartAudio.AlreTra.Client.JackHandling
 		private SpeakerSpreading _bindingDataForSpreading = null;
        
         public HPSpeakerSetupClient (AudioEndPointClientEnumerator endPointEnumertor, IClientManager clientManager)
-            : base (endPointEnumertor, clientManager.AudioFactory, "Speaker Setup Client")
+            : base (endPointEnumertor, clientManager.AudioFactory, AvailableClientModules.SpeakerSetupClient)
 		{
             _clientManager = clientManager;
             _endPointEnumertor = endPointEnumertor;

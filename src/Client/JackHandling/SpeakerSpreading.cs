@@ -14,7 +14,7 @@ namespace SmartAudio.AlreTra.Client.JackHandling
     {
         /// <summary>Initializes a new instance of the SpeakerSpreading class.</summary>  
         /// <param name="audioFactory">The CxHDAudioFactory created in order to manage the Vista audio stack.</param>
-        public SpeakerSpreading(CxHDAudioFactory audioFactory) : base("Speaker Setup Client", audioFactory)
+        public SpeakerSpreading(CxHDAudioFactory audioFactory) : base(AvailableClientModules.SpeakerSetupClient, audioFactory)
         {
         }
 
