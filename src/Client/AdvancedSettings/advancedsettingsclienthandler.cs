@@ -90,9 +90,9 @@ namespace SmartAudio.AlreTra.Client.AdvancedSettings
 		public void MoveWindow(object sender, MouseButtonEventArgs e)
 		{
 			GlobalDefinitions.ReleaseCapture();
-			// 0xA1 with 0x2 is WM_NCLBUTTONDOWN on HTCAPTION. It makes a mouse-down anywhere on
-			// the page drag the main window.
-			GlobalDefinitions.SendMessage(new WindowInteropHelper(Application.Current.MainWindow).Handle, 0xA1, 0x2, 0);
+			// A caption-area button-down makes a mouse-down anywhere on the page drag the main
+			// window.
+			GlobalDefinitions.SendMessage(new WindowInteropHelper(Application.Current.MainWindow).Handle, GlobalDefinitions.WM_NCLBUTTONDOWN, GlobalDefinitions.HT_CAPTION, 0);
 		}
 
 
@@ -170,7 +170,7 @@ namespace SmartAudio.AlreTra.Client.AdvancedSettings
 
 				// UtilStatus is 1 only for Classic without multi playback, and 2 otherwise. In
 				// split configuration IsClassicMode is never set here, so the value written is 2.
-				RegistryUtils.WriteInt32(RegistryHive.LocalMachine, GlobalDefinitions.AppSyncKey, "UtilStatus", (IsClassicMode && !IsMultiStreamPlaybackMode) ? 0x1 : 0x2);
+				RegistryUtils.WriteInt32(RegistryHive.LocalMachine, GlobalDefinitions.AppSyncKey, GlobalDefinitions.AppUtilStatusValue, (IsClassicMode && !IsMultiStreamPlaybackMode) ? 0x1 : 0x2);
 				if ((_advancedSettingsClient.ClientManager.CmdLine.TestingOptions & 1) == 1)
 				{
 					BuildLanguageLists();
