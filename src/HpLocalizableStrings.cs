@@ -81,7 +81,6 @@ namespace SmartAudio.AlreTra
                     // Plain "zh" and "zh-Hant" both reach this case. For plain "zh",
                     // IsChineseTraditional is false, so the Simplified text is used.
                     case ("zh"):
-                        string locale = CultureInfo.CurrentUICulture.Name.ToLower();
                         AudioControl = IsChineseTraditional ? "音訊控制項" : "音频控件";
                         break;
                     default: AudioControl = Resources.SA_Title_AudioControls; break;

@@ -48,7 +48,7 @@ namespace SmartAudio.AlreTra
                
                // Starts one point above the default because the loop decrements before it
                // measures, so the first pass measures at 19.
-               Double currFontSize = ( Double ) ( _defaultFontSize + 1 );
+               Double currFontSize = _defaultFontSize + 1;
 
                // Shrinks the font one point at a time until all the tab widths together fit within
                // 761. For example, three tabs at 240 wide each give 3 × (240 + 35) = 825, so the
@@ -64,14 +64,14 @@ namespace SmartAudio.AlreTra
                    FormattedText txt = new FormattedText ( tabText, Thread.CurrentThread.CurrentCulture, FlowDirection.LeftToRight, new Typeface( GlobalDefinitions.FontFamily ), currFontSize, Brushes.White );
                    // Each tab gets its text width plus 35 of padding. Min, max and width are all
                    // pinned to that value, so the tab cannot grow or shrink.
-                   Double requiredWidth = txt.Width + ( Double ) _tabPaddingSize;
+                   Double requiredWidth = txt.Width + _tabPaddingSize;
                    totalrequiredWidth = totalrequiredWidth + requiredWidth;
                    ( ( TabItem ) _mainTab.Items [ index ] ).MinWidth = requiredWidth;
                    ( ( TabItem ) _mainTab.Items [ index ] ).MaxWidth = requiredWidth;
                    ( ( TabItem ) _mainTab.Items [ index ] ).Width = requiredWidth;
                  }
                }
-               while ( totalrequiredWidth > ( Double ) _maxTabSizeTotal );
+               while ( totalrequiredWidth > _maxTabSizeTotal );
                 
                // The font size that fitted is applied only after the loop, so the tabs render at
                // the size that was measured.

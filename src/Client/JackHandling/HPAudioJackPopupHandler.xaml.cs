@@ -207,7 +207,7 @@ namespace SmartAudio.AlreTra.Client.JackHandling
             
             // With no tracked jack, any visible popup counts as active regardless of which port
             // fired.
-            return (Visibility == System.Windows.Visibility.Visible) ? true : false;
+            return Visibility == System.Windows.Visibility.Visible;
         }
 
         private void AudioJackConfig_OnJackStatusChanged(CxJackPluginStatus newStatus)
@@ -283,8 +283,7 @@ namespace SmartAudio.AlreTra.Client.JackHandling
             {
                 // The endpoint refresh runs on a background thread whether or not the commit
                 // succeeded, so the UI thread is not blocked while endpoints are re-enumerated.
-                ThreadStart DelegateMethod = null;
-                DelegateMethod = delegate
+                ThreadStart DelegateMethod = delegate
                 {
                     // A background thread does not keep the process alive if the application exits
                     // during the refresh.
