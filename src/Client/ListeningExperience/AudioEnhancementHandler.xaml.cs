@@ -139,7 +139,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             #endregion
 
             #region Bind the controls up
-            var t = false;
+            var previousEnhancementsEnabled = false;
             try
             {
                 if (_enhancementClient._audioEnhancement != null)
@@ -163,7 +163,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                         // The saved enhancement state is read before the device update below,
                         // which may change it, so the restart logic further down uses the value
                         // the user last chose.
-                        t = SmartAudioRTVariables.PreviousPlaybackEnhancementsValue;
+                        previousEnhancementsEnabled = SmartAudioRTVariables.PreviousPlaybackEnhancementsValue;
                     }
 
                     if (EnhancementPlugin.PluginType == EnhancementPlugin.EnhancementType.DTS)
@@ -213,7 +213,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 
                 if (ClientManager.Instance.Configuration.DisableHeadphoneAudioEnhancements && !isHeadphone)
                 {
-                    if (t)
+                    if (previousEnhancementsEnabled)
                     {
                         // Setting false then true forces a Checked event even if the box was
                         // already checked, so the handler reapplies the remembered enhancement
@@ -536,15 +536,15 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                         if (endpoint.IsEndPointEnabled)
                         {
                             var idx = -1;
-                            foreach (var i in _enhancementClient._audioEnhancement._endpointNameList)
+                            foreach (var entry in _enhancementClient._audioEnhancement._endpointNameList)
                             {
                                 var delimiterChars = new[] { " ", "(", ")" };
-                                var words = i.endPointName.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
-                                var words1 = ((ICxHDAudioEndPoint)endpoint.EndPoint).FriendlyName.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
+                                var entryWords = entry.endPointName.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
+                                var friendlyNameWords = ((ICxHDAudioEndPoint)endpoint.EndPoint).FriendlyName.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
                                 // An endpoint matches when every word of the list entry's name
                                 // also appears in the device's friendly name; extra words in the
                                 // friendly name do not prevent a match.
-                                var except = words.Except(words1);
+                                var except = entryWords.Except(friendlyNameWords);
                                 idx++;
                                 if (!except.Any())
                                 {

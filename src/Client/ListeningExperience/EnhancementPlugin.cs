@@ -155,7 +155,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 get;
                 set;
             }
-            public virtual void Callback( object control3 )
+            public virtual void Callback( object control )
             {
             }
             /// <summary>
@@ -263,12 +263,12 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
         public SoundResearchValues.SliderType _sliderType;
 
         /// <summary>
-        /// control3 must be a SoundResearchClient.SRControl; anything else yields null and the next
+        /// control must be a SoundResearchClient.SRControl; anything else yields null and the next
         /// line throws a NullReferenceException.
         /// </summary>
-        public override void Callback( object control3)
+        public override void Callback( object control)
         {
-            _srControl = control3 as SoundResearchClient.SRControl;
+            _srControl = control as SoundResearchClient.SRControl;
 
             // Setting SliderValue here also calls UpdateSrSliderValue, echoing the engine's own
             // value back to it.
@@ -311,14 +311,14 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
         String _controlName;
 
         /// <summary>
-        /// control3 is the control name; it must be stored before SliderValue is set because the
+        /// control is the control name; it must be stored before SliderValue is set because the
         /// setter looks the control up by that name.
         /// </summary>
-        public override void Callback(object control3)
+        public override void Callback(object control)
         {
             try
             {
-                _controlName = control3 as string;
+                _controlName = control as string;
 
                 SmartAudio.DTS.DTSClient dts = SmartAudio.DTS.DTSClient.Singleton;
 
@@ -394,7 +394,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
         /// <summary>
         /// Callario sliders get no value or range from the engine here.
         /// </summary>
-        public override void Callback(object control3)
+        public override void Callback(object control)
         {
             
         }
