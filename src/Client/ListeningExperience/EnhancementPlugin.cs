@@ -322,11 +322,11 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 
                 SmartAudio.DTS.DTSClient dts = SmartAudio.DTS.DTSClient.Singleton;
 
-                SliderValue = ((SRS_APO2011_ControllerLib_NET35.ISRSAPOControl)dts._cntlEnum2.GetControlFromName(_controlName)).Value;
+                SliderValue = dts._cntlEnum2.GetControlFromName(_controlName).Value;
 
-                SliderMinimum = ((SRS_APO2011_ControllerLib_NET35.ISRSAPOControl)dts._cntlEnum2.GetControlFromName(_controlName)).MinValue;
+                SliderMinimum = dts._cntlEnum2.GetControlFromName(_controlName).MinValue;
 
-                SliderMaximum = ((SRS_APO2011_ControllerLib_NET35.ISRSAPOControl)dts._cntlEnum2.GetControlFromName(_controlName)).MaxValue;
+                SliderMaximum = dts._cntlEnum2.GetControlFromName(_controlName).MaxValue;
 
                 // A reported maximum of 0 would give an empty range, so 100 is used instead.
                 if (SliderMaximum == 0)
@@ -369,13 +369,13 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 SetValue(SliderValueProperty, value);
                 // Writes the DTS control before the Intel DSP; this line is outside the try, so a
                 // missing control or a name not yet set throws to the caller.
-                DTSClient.Singleton._cntlEnum2.GetControlFromName(_controlName).Value = (int)value;
+                DTSClient.Singleton._cntlEnum2.GetControlFromName(_controlName).Value = value;
 
                 if (DTSClient.Singleton._intelDspApo != null)
                 {
                     try
                     {
-                        DTSClient.Singleton._intelDspApo.set_Property(_controlName, 0, (int)value);
+                        DTSClient.Singleton._intelDspApo.set_Property(_controlName, 0, value);
                     }
                     catch( Exception exc)
                     {

@@ -284,7 +284,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 					SetValue(SliderValueProperty, value);
                     // _controlName must already be set by Callback; before that, the lookup uses a
                     // null name.
-                    DTSClient.Singleton._cntlEnum2.GetControlFromName(_controlName).Value = (int)value;
+                    DTSClient.Singleton._cntlEnum2.GetControlFromName(_controlName).Value = value;
 
                     // i am writing to registry my direct numerical values of eq slider values for my own private access
                     DtsEqualizerClient.WriteSliderRegKey(value, _band, AudioEnhancement._isHeadphone);
@@ -295,7 +295,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
 					{
 						try
 						{
-							DTSClient.Singleton._intelDspApo.set_Property(_controlName, 0, (int)value);
+							DTSClient.Singleton._intelDspApo.set_Property(_controlName, 0, value);
 						}
 						catch (Exception e)
 						{

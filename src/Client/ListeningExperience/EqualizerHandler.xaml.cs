@@ -295,7 +295,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 if (this._listeningExperienceClient != null && this.comboProfiles.Items.Count > 0)
                 {
                     // The first combo entry serves as the default preset.
-                    this.comboProfiles.SelectedItem = (object) this.comboProfiles.Items[0].ToString();
+                    this.comboProfiles.SelectedItem = this.comboProfiles.Items[0].ToString();
                     this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.SelectedItem = this.comboProfiles.Items[0].ToString();
                     // Raised explicitly so bindings refresh even if that item was already
                     // selected.

@@ -109,7 +109,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                     _listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.AddItem(HpLocalizableStrings.NamedStrings.Custom);
                     // Custom is added to the combo, the selector and the id map together, and
                     // every removal drops it from all three so they stay in step.
-                    _listeningExperienceClient.GalmerexRenderClient._EQProfileMap.Add(HpLocalizableStrings.NamedStrings.Custom, (ushort)200);
+                    _listeningExperienceClient.GalmerexRenderClient._EQProfileMap.Add(HpLocalizableStrings.NamedStrings.Custom, 200);
                 }
                 // Set to null around the selection so comboProfiles_SelectionChanged skips it and
                 // does not remove Custom again or reload the sliders.

@@ -72,7 +72,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                     SmartAudioLog.Log(MethodInfo.Get(), Severity.Error, "Failed to initialize handler", ex);
                 }
 
-                _equalizerClient = (EqualizerPlugin)new EqualizerPlugin();
+                _equalizerClient = new EqualizerPlugin();
 
                 _listeningExperienceClient = objectToConnect as ListeningExperienceClient;
                 // Lets the client trigger ResetDefaults from outside this handler.

@@ -41,8 +41,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
         {
             get
             {
-                // Throws if the factory is not a CxAudioFeatureFactory.
-                return ((CxAudioFeatureFactory)(object)AudioFeatureFactory).RenderClientFactory._GalmerexRenderClient;
+                return AudioFeatureFactory.RenderClientFactory._GalmerexRenderClient;
             }
         }
 

@@ -210,7 +210,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
 				ScrollBar slider = sender as ScrollBar;
 				// Assigning the rounded value raises ValueChanged again; the second pass sees an
 				// already rounded value and stops there.
-				slider.Value = Math.Round(((ScrollBar)sender).Value, 2);
+				slider.Value = Math.Round(slider.Value, 2);
 				switch (Convert.ToInt32(slider.Tag))
 				{
 					case FrontLeftAmplificationTag:
