@@ -496,7 +496,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                     {
                         if (enumerator.AvailableRenderEndPoints.Count > 0)
                         {
-                            var isDefaultComm = ((ICxHDAudioEndPoint)AudioEndPointClientEnumerator.DefaultRenderEndpoint.EndPoint).DefaultCommEndPoint;
+                            var isDefaultComm = AudioEndPointClientEnumerator.DefaultRenderEndpoint.EndPoint.DefaultCommEndPoint;
                             // The enhancement grid stays hidden unless this is an SR plugin, the
                             // default device is a headphone, and either no audio-offload mode is
                             // active or the device is the default communication endpoint.
@@ -521,7 +521,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                     foreach (var item in enumerator.AvailableRenderEndPoints)
                     {
                         var endpoint = (AudioEndPointClient)item;
-                        if (((ICxHDAudioEndPoint)endpoint.EndPoint).IsEnabled)
+                        if (endpoint.EndPoint.IsEnabled)
                         {
                             _enhancementClient._audioEnhancement.ChangeCurrentEndpoint(AudioEndPointClientEnumerator.DefaultRenderEndpoint);
                             break;
@@ -540,7 +540,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                             {
                                 var delimiterChars = new[] { " ", "(", ")" };
                                 var entryWords = entry.endPointName.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
-                                var friendlyNameWords = ((ICxHDAudioEndPoint)endpoint.EndPoint).FriendlyName.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
+                                var friendlyNameWords = endpoint.EndPoint.FriendlyName.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
                                 // An endpoint matches when every word of the list entry's name
                                 // also appears in the device's friendly name; extra words in the
                                 // friendly name do not prevent a match.
@@ -548,8 +548,8 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                                 idx++;
                                 if (!except.Any())
                                 {
-                                    var name = ClientManager.Instance.Configuration.ShowLongEndpointNames ? ((ICxHDAudioEndPoint)endpoint.EndPoint).FriendlyName : ((ICxHDAudioEndPoint)endpoint.EndPoint).ShortName;
-                                    if (((ICxHDAudioEndPoint)endpoint.EndPoint).DefaultEndPoint)
+                                    var name = ClientManager.Instance.Configuration.ShowLongEndpointNames ? endpoint.EndPoint.FriendlyName : endpoint.EndPoint.ShortName;
+                                    if (endpoint.EndPoint.DefaultEndPoint)
                                     {
                                         // Items.Count before the Add below is the index the
                                         // default endpoint will take in the combo box.

@@ -245,7 +245,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
 				{
 					// Convert.ToInt32 rounds to the nearest even integer, so 2.5 dB is sent as 2
 					// and 3.5 dB as 4.
-					_listeningExperienceClient.HDAudioConfig.SetAudioSmart5point1((AudioEndPointClientEnumerator.SpeakerEndpoint.EndPoint as ICxHDAudioEndPoint).DeviceID, GFXkey, Convert.ToInt32(val));
+					_listeningExperienceClient.HDAudioConfig.SetAudioSmart5point1(AudioEndPointClientEnumerator.SpeakerEndpoint.EndPoint.DeviceID, GFXkey, Convert.ToInt32(val));
 
 				}
 				catch (Exception exception)
@@ -266,7 +266,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
 			{
 				try
 				{
-					GFXvalue = _listeningExperienceClient.HDAudioConfig.GetAudioSmart5point1((AudioEndPointClientEnumerator.SpeakerEndpoint.EndPoint as ICxHDAudioEndPoint).DeviceID, GFXkey);
+					GFXvalue = _listeningExperienceClient.HDAudioConfig.GetAudioSmart5point1(AudioEndPointClientEnumerator.SpeakerEndpoint.EndPoint.DeviceID, GFXkey);
 				}
 				catch (Exception exception)
 				{
