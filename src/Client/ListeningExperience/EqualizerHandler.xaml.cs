@@ -11,6 +11,7 @@ using SmartAudio.Core;
 using SmartAudio.Core.Client;
 using SmartAudio.Core.Client.Animators;
 using SmartAudio.Core.Client.CnxtRender;
+using SmartAudio.Core.Client.GalmerexRender;
 
 using Translations = SmartAudio.Localization.Properties.Resources;
 
@@ -186,7 +187,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                     isHasCustom = true;
                 // Profile IDs 14 and 15 are kept out of the combo but still counted for Custom
                 // detection and selection.
-                if (eqMap.Value != 14 && eqMap.Value != 15)
+                if (eqMap.Value != (byte)GalmerexEQPresetMap.EqualizerPreset.Custom1 && eqMap.Value != (byte)GalmerexEQPresetMap.EqualizerPreset.Custom2)
                 {
                     this.comboProfiles.Items.Add(eqMap.Key);
                     if (this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.CurrentEQProfileID() == eqMap.Value)

@@ -7,6 +7,7 @@ using SmartAudio.AlreTra.Core;
 using SmartAudio.AlreTra.Core.Resources.Themes.Templates.Controls;
 using SmartAudio.Core.Client;
 using SmartAudio.Core.Client.CnxtRender;
+using SmartAudio.Core.Client.GalmerexRender;
 using SmartAudio.Core.Mediator;
 using Microsoft.Win32;
 
@@ -219,9 +220,9 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             {
                 DtsEqualizerClient dtsEq = null;
                 if (AudioEnhancement._isHeadphone)
-                    dtsEq = new DtsEqualizerClient(15);
+                    dtsEq = new DtsEqualizerClient((byte)GalmerexEQPresetMap.EqualizerPreset.Custom2);
                 else
-                    dtsEq = new DtsEqualizerClient(14);
+                    dtsEq = new DtsEqualizerClient((byte)GalmerexEQPresetMap.EqualizerPreset.Custom1);
                 _equalizerClient._audioEqualizer._slider100Hz.SetVolume(dtsEq._dtsEq[0]);
                 _equalizerClient._audioEqualizer._slider300Hz.SetVolume(dtsEq._dtsEq[1]);
                 _equalizerClient._audioEqualizer._slider1KHz.SetVolume(dtsEq._dtsEq[2]);

@@ -332,7 +332,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
 
                     // Each branch sets every layout-specific control so no control keeps its
                     // visibility from the previous layout.
-                    if (comboAudioType.SelectedIndex == 0)
+                    if (comboAudioType.SelectedIndex == Connection.Stereo)
                     {
                         this.imgCenter.Visibility = Visibility.Hidden;
                         this.imgSubwoofer.Visibility = Visibility.Hidden;
@@ -356,7 +356,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
 
                         _configType = CxSpeakerConfigType.STEREO_SPEAKER;
                     }
-                    else if (comboAudioType.SelectedIndex == 1)
+                    else if (comboAudioType.SelectedIndex == Connection.Quad)
                     {
                         this.cbVirtualization.Visibility = Visibility.Hidden;
 
@@ -380,7 +380,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
                         _configType = CxSpeakerConfigType.QUADRAPHONIC_SPEAKER;
                     }
 
-                    else if (comboAudioType.SelectedIndex == 2)
+                    else if (comboAudioType.SelectedIndex == Connection.Surround)
                     {
                         this.cbVirtualization.Visibility = Visibility.Hidden;
 
@@ -647,7 +647,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
         /// </summary>
         public void RestoreDefaults()
         {
-            comboAudioType.SelectedIndex = 0;
+            comboAudioType.SelectedIndex = Connection.Stereo;
 
         }
         #endregion
@@ -667,7 +667,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
                 // name.
                 ApplicationController._speakerSetupClient.SpeakerDevice = ApplicationController._speakerSetupClient.FindSpeakerDevice();
                 _configType = ApplicationController._speakerSetupClient.AudioFactory.DeviceIOConfig.GetSpeakerConfig(ApplicationController._speakerSetupClient.SpeakerDevice.DisplayName);
-                int configIndex = 0;
+                int configIndex = Connection.Stereo;
 
                 if (_configType != CxSpeakerConfigType.UNKNOWN_SPEAKER)
                 {
