@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 
 using SmartAudio.Core;
@@ -109,7 +108,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
         {
             // Acts only when the guard is false; null or true means the slider moved because of a
             // preset change or a switch already in progress, not the user.
-            if (!this.comboPresetChanging.GetValueOrDefault() && this.comboPresetChanging.HasValue)
+            if (this.comboPresetChanging == false)
             {
                 try
                 {
@@ -215,8 +214,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                 this._listeningExperienceClient.GalmerexRenderClient._EQProfileMap.Add(customName, (ushort)this._idCustom);
                 this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.AddUserItem(customName);
                 this._listeningExperienceClient.GalmerexRenderClient._EQUserProfileMap.Add(customName, (ushort)this._idCustom);
-                var b =this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.OnEQSaveSettingsEx(this._nameCustom, this._idCustom, false);
-                if (b.GetValueOrDefault() & b.HasValue)
+                if (this._listeningExperienceClient.GalmerexRenderClient._GalmerexRenderEQProfileSelector.OnEQSaveSettingsEx(this._nameCustom, this._idCustom, false) == true)
                 {
                     this.comboProfiles.Items.Add(customName);
                 }

@@ -109,7 +109,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
         {
             try
             {
-                var anyToggleButton = SharedUiUtilities.FindChild<System.Windows.DependencyObject>(this);
+                SharedUiUtilities.FindChild<System.Windows.DependencyObject>(this);
             }
             catch (Exception ex)
             {

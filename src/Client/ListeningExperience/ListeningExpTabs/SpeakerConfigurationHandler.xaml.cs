@@ -13,7 +13,6 @@ using SmartAudio.Core.Audio.Controls;
 using SmartAudio.Core.Utilities;
 using SmartAudio.AlreTra.Core;
 using System.ComponentModel;
-using HpLocalizableStrings = SmartAudio.AlreTra.HpLocalizableStrings;
 using SmartAudio.Core.Audio.Resources;
 using System.Media;
 
@@ -138,7 +137,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
         {
             try
             {
-                DependencyObject root = SharedUiUtilities.FindChild<DependencyObject>(this);
+                SharedUiUtilities.FindChild<DependencyObject>(this);
             }
             catch (Exception ex)
             {
