@@ -588,7 +588,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                     {
                         // With only one device there is nothing to choose, so the dropdown is
                         // disabled but may still be visible.
-                        stackDeviceDropdown.IsEnabled = comboDevice.Items.Count == 1 ? false : true;
+                        stackDeviceDropdown.IsEnabled = comboDevice.Items.Count != 1;
                         stackDeviceDropdown.Visibility = ClientManager.Instance.Configuration.HidePlaybackDropdown ? Visibility.Hidden : Visibility.Visible;
 
                         if (ClientManager.Instance.Configuration.DisableHeadphoneAudioEnhancements)

@@ -89,7 +89,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
                           UpdateEqProfilesDropdown();
                       }));
                 // The EQ grid's context is true unless the engine reports DTS_STATUS_INT.
-                gridEq.DataContext = (DTS.DTSEqualizer._dtsEqStatus != DTS.DTSStatus.DTS_STATUS_INT) ? true : false;
+                gridEq.DataContext = DTS.DTSEqualizer._dtsEqStatus != DTS.DTSStatus.DTS_STATUS_INT;
             }
             catch (Exception e)
             {

@@ -46,7 +46,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
             // only makes sense with more than one name.
             Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, (Action)(delegate()
             {
-                comboPresets.IsEnabled = (_currentProfileSettings.ExistingUserProfileNames.Count > 1) ? true : false;
+                comboPresets.IsEnabled = _currentProfileSettings.ExistingUserProfileNames.Count > 1;
             }));
         }
 

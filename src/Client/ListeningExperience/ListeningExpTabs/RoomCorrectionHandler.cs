@@ -57,7 +57,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
 				});
 				// Setting Value here raises ValueChanged, so each load writes the same gain
 				// straight back to the driver.
-				cbRoomCor.IsChecked = GetSpeakerConfig5point1(CxAudioSmart5point1.CX_CONFIG_SMART_ROOMCORRECTION_Enable) == 1 ? true : false;
+				cbRoomCor.IsChecked = GetSpeakerConfig5point1(CxAudioSmart5point1.CX_CONFIG_SMART_ROOMCORRECTION_Enable) == 1;
 				upLeftDb.Value = GetSpeakerConfig5point1(CxAudioSmart5point1.CX_CONFIG_SMART_ROOMCORRECTION_FRONT_LEFT_CHANNEL_AMP_dB);
 				upRightDb.Value = GetSpeakerConfig5point1(CxAudioSmart5point1.CX_CONFIG_SMART_ROOMCORRECTION_FRONT_RIGHT_CHANNEL_AMP_dB);
 				upSideLeftDb.Value = GetSpeakerConfig5point1(CxAudioSmart5point1.CX_CONFIG_SMART_ROOMCORRECTION_SIDES_LEFT_CHANNEL_AMP_dB);
