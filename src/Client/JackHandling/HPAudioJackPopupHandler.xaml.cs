@@ -257,7 +257,7 @@ namespace SmartAudio.AlreTra.Client.JackHandling
             {
                 // The setting is true only when the box is explicitly unchecked; a checked or
                 // indeterminate (null) box turns the popup off.
-                _audioJackPopupClient.ClientManager.Settings.ShowJackPopup = !_jackPopupSettingMessage.IsChecked.GetValueOrDefault() && _jackPopupSettingMessage.IsChecked.HasValue;
+                _audioJackPopupClient.ClientManager.Settings.ShowJackPopup = _jackPopupSettingMessage.IsChecked == false;
 
                 AudioJackTypeSelector audioJackTypeSelector = _jackRetaskingTypes.DataContext as AudioJackTypeSelector;
 
