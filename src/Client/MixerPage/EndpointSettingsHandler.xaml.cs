@@ -33,7 +33,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
             // anywhere on the panel move the window.
             GlobalDefinitions.ReleaseCapture();
             var helper = new WindowInteropHelper(Application.Current.MainWindow);
-            GlobalDefinitions.SendMessage(helper.Handle, (uint)GlobalDefinitions.WmNclbuttondown, (uint)GlobalDefinitions.HtCaption, 0);
+            GlobalDefinitions.SendMessage(helper.Handle, GlobalDefinitions.WM_NCLBUTTONDOWN, GlobalDefinitions.HT_CAPTION, 0);
         }
 
         public EndpointSettingsHandler(MixerPageClient client, bool isPlayback, bool thisIsTheOnlyEndpoint)

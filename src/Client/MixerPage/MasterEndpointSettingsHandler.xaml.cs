@@ -113,7 +113,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
         {
             GlobalDefinitions.ReleaseCapture();
             GlobalDefinitions.SendMessage(new WindowInteropHelper(Application.Current.MainWindow).Handle,
-                GlobalDefinitions.WmNclbuttondown, GlobalDefinitions.HtCaption, 0);
+                GlobalDefinitions.WM_NCLBUTTONDOWN, GlobalDefinitions.HT_CAPTION, 0);
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
         public void MoveWindow(Object sender, MouseButtonEventArgs e)
         {
             GlobalDefinitions.ReleaseCapture();
-            GlobalDefinitions.SendMessage(new WindowInteropHelper(Application.Current.MainWindow).Handle, 161, 2, 0);
+            GlobalDefinitions.SendMessage(new WindowInteropHelper(Application.Current.MainWindow).Handle, GlobalDefinitions.WM_NCLBUTTONDOWN, GlobalDefinitions.HT_CAPTION, 0);
         }
 
         private MixerPageClient _mixerPage;
@@ -155,7 +155,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
 
         public void RestoreDefaults()
         {
-            RestoreDefaultsInternal(0);
+            RestoreDefaultsInternal((int)GlobalDefinitions.RestoreDefaultsByStream.Both);
         }
 
         /// <summary>
@@ -164,8 +164,8 @@ namespace SmartAudio.AlreTra.Client.MixerPage
         /// </summary>
         private void RestoreDefaultsInternal(int mode)
         {
-            bool isRender = mode == 0 || mode == 1;
-            bool isCapture = mode == 0 || mode == 2;
+            bool isRender = mode == (int)GlobalDefinitions.RestoreDefaultsByStream.Both || mode == (int)GlobalDefinitions.RestoreDefaultsByStream.Playback;
+            bool isCapture = mode == (int)GlobalDefinitions.RestoreDefaultsByStream.Both || mode == (int)GlobalDefinitions.RestoreDefaultsByStream.Recording;
 
             lock (_threadLock)
             {

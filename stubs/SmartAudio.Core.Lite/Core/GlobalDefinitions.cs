@@ -8,8 +8,8 @@ namespace SmartAudio.Core
 {
     public static class GlobalDefinitions
     {
-        public const int WmNclbuttondown = 0xA1, WM_NCLBUTTONDOWN = WmNclbuttondown;
-        public const int HtCaption = 2, HT_CAPTION = HtCaption;
+        public const int WM_NCLBUTTONDOWN = 0xA1;
+        public const int HT_CAPTION = 2;
         /// <summary>The font of the program's text.</summary>
         public static string FontFamily = "Segoe UI";
 
