@@ -290,8 +290,8 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
                         SmartAudioLog.Log("SmartAudio.AlreTra.Client.RecordingExperience.RecordingExperienceClientHandler.UpdateRecordingDevice()", Severity.Information, ("Microphone device type=" + item.CaptureDeviceType));
 
                         // Mono and external state are taken only from the default endpoint.
-                        // Without a default they keep their earlier values until lines 263 and
-                        // 278.
+                        // Without a default they keep their earlier values until they are
+                        // reset after the loop.
                         MonoMicIsActive = _recordingExperienceClient._audioFactory.IsMonoMic;
                         SmartAudioLog.Log("SmartAudio.AlreTra.Client.RecordingExperience.RecordingExperienceClientHandler.UpdateRecordingDevice()", Severity.Information, ("Is default recording endpoint mono mic=" + (MonoMicIsActive ? "YES" : "NO")));
 
@@ -422,8 +422,8 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
                 {
                     _noiseCancelCheckbox.IsChecked = true;
                     SetSspUiControls(status);
-                    // The active mode is remembered here so that the off state at line 347 can
-                    // show it later.
+                    // The active mode is remembered here so that the off state above can show it
+                    // later.
                     SmartAudioRTVariables.PreviousNoiseCancelSetting = (int)status;
                 }
 
@@ -545,7 +545,7 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
                 {
                     // This starting value is kept when no branch below matches, for example when
                     // no radio button is checked.
-                    int testMode = 2;
+                    int previousMode = 2;
                     // The order matters. A mono mic maps its two checkboxes to the four MONO_MIC
                     // modes. An external mic takes the mono default, and only after that does the
                     // selected radio button decide.
@@ -553,38 +553,38 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
                     {
                         if((_monoNrCheckbox.IsChecked??false) && (_monoAecCheckbox.IsChecked??false))
                         {
-                            testMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_MONO_MIC_PF;
+                            previousMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_MONO_MIC_PF;
                         }
                         else if((_monoNrCheckbox.IsChecked ?? false) && !(_monoAecCheckbox.IsChecked ?? false))
                         {
-                            testMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_MONO_MIC_AEC1_ON;
+                            previousMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_MONO_MIC_AEC1_ON;
                         }
                         else if(!(_monoNrCheckbox.IsChecked ?? false) && (_monoAecCheckbox.IsChecked ?? false))
                         {
-                            testMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_MONO_MIC_AEC2_ON;
+                            previousMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_MONO_MIC_AEC2_ON;
                         }
                         else
                         {
-                            testMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_MONO_MIC_OFF;
+                            previousMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_MONO_MIC_OFF;
                         }
                     }
                     else if(ExternalMicIsActive)
                     {
-                        testMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_MONO_MIC_DEFAULT;
+                        previousMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_MONO_MIC_DEFAULT;
                     }
                     else if(_multiVoice.IsChecked ?? false)
                     {
-                        testMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_MULTIPLE_VOICES;
+                        previousMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_MULTIPLE_VOICES;
                     }
                     else if(_autoSpeechRecognition.IsChecked??false)
                     {
-                        testMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_AUTO_SPEECH_RECOGNITION;
+                        previousMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_AUTO_SPEECH_RECOGNITION;
                     }
                     else if(_voiceOverIP.IsChecked??false)
                     {
-                        testMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_VOICE_OVER_IP;
+                        previousMode = (int)CxAudioSmartSSPStatus.CX_SMARTSSP_VOICE_OVER_IP;
                     }
-                    SmartAudioRTVariables.PreviousNoiseCancelSetting = testMode;
+                    SmartAudioRTVariables.PreviousNoiseCancelSetting = previousMode;
                 }
             }
             catch (Exception ex)
@@ -800,9 +800,9 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
                 bool endPointFound = false;
 
                 AudioEndPointClient microphoneEndPoint;
-                foreach (var microphoneEndpoint in audioEndPoints.AvailableCaptureEndPoints)
+                foreach (var captureEndPoint in audioEndPoints.AvailableCaptureEndPoints)
                 {
-                    microphoneEndPoint = (AudioEndPointClient)microphoneEndpoint;
+                    microphoneEndPoint = (AudioEndPointClient)captureEndPoint;
                     // The endpoint is matched by ShortName, so the first endpoint with that name
                     // wins. This list is AvailableCaptureEndPoints, not the filtered microphone
                     // list used to fill the combo.
@@ -840,7 +840,7 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
         {
             // The cast assumes RegistryMonitor<int> always passes RegistryValueEventArgs. Any
             // other EventArgs type throws here, and this handler has no catch.
-            int newValue = (int)((RegistryMonitor<int>.RegistryValueEventArgs)e).valueAfter;
+            int newValue = ((RegistryMonitor<int>.RegistryValueEventArgs)e).valueAfter;
             // The registry monitor raises its event off the UI thread, so the controls are updated
             // through the dispatcher. BeginInvoke queues the update without blocking the monitor.
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
