@@ -67,7 +67,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                             , Localization.Properties.Resources.SA_ALLOW
                             , Localization.Properties.Resources.SA_DONT_ALLOW);
                         bool? br = msg.ShowDialog();
-                        if (br.GetValueOrDefault() && br.HasValue)
+                        if (br == true)
                         {
                             _bAllowed = true;
                             _PreviousCheckVolume = nVolume;
@@ -77,7 +77,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                             bResult = false;
                             // After a refusal the previous volume is pinned at the threshold, so
                             // the next request above it asks again.
-                            _PreviousCheckVolume = (double)nThreshold;
+                            _PreviousCheckVolume = nThreshold;
                         }
 
                         _bIsShowMessage = false;

@@ -228,7 +228,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
         {
             try
             {
-                var isMaster = true;
+                var allMuted = true;
                 var endPointCount = 0;
 
                 var endpoints = _isPlaybackEndpoint
@@ -242,7 +242,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
 
                     if (!endPoint.Mute)
                     {
-                        isMaster = false;
+                        allMuted = false;
                         break;
                     }
                 }
@@ -251,11 +251,11 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                 // showing mute for nothing.
                 if (endPointCount == 0)
                 {
-                    isMaster = false;
+                    allMuted = false;
                 }
 
-                _mute.IsChecked = isMaster;
-                UpdateLedStatus(isMaster, forcedUpdate);
+                _mute.IsChecked = allMuted;
+                UpdateLedStatus(allMuted, forcedUpdate);
             }
             catch (Exception ex)
             {

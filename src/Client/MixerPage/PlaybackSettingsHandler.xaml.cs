@@ -147,8 +147,8 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                     
                             // While the stream mode global mute flag is set, every listed endpoint
                             // is forced muted before its state is read below.
-                            if (GlobalDefinitions.StreamModeGlobalMuteStatusPlayback == true)
-                                endpoint.Mute = (GlobalDefinitions.StreamModeGlobalMuteStatusPlayback == true ? true : false);
+                            if (GlobalDefinitions.StreamModeGlobalMuteStatusPlayback)
+                                endpoint.Mute = GlobalDefinitions.StreamModeGlobalMuteStatusPlayback;
 
                             if (!endpoint.IsPluggedIN)
                             {
@@ -177,13 +177,13 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                     // Clearing the flag stops later refreshes from force-muting again; this
                     // happens only when master sliders are enabled.
                     GlobalDefinitions.StreamModeGlobalMuteStatusPlayback = false;
-                    var muteall1 = new GlobalDefinitions.MasterVolumeMute
+                    var masterVolumeMute = new GlobalDefinitions.MasterVolumeMute
                     {
                         volume = renderVolume,
                         allEndpointsMuted = muteall,
                         isInitialized = false
                     };
-                    _mixerPageClient.ClientManager.Mediator.NotifyColleagues(Messages.NewPlaybackEndpointsMasterVolume, muteall1);
+                    _mixerPageClient.ClientManager.Mediator.NotifyColleagues(Messages.NewPlaybackEndpointsMasterVolume, masterVolumeMute);
                 }
                 // The master slider is a child of the container, so when it was added this never
                 // reports an empty list.
@@ -330,10 +330,10 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                      ref globalMute);
                 // Odd values mean mute, as in the hardware button handler. The message goes out
                 // on the dispatcher, as the watcher fires off the UI thread.
-                bool bosMute = (((RegistryMonitor<int>.RegistryValueEventArgs)(e)).valueAfter % 2) == 1;
-                if (globalMuteExists && bosMute != Convert.ToBoolean(globalMute))
+                bool newGlobalMute = (((RegistryMonitor<int>.RegistryValueEventArgs)(e)).valueAfter % 2) == 1;
+                if (globalMuteExists && newGlobalMute != Convert.ToBoolean(globalMute))
                     Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
-                        _mixerPageClient.ClientManager.Mediator.NotifyColleagues(Messages.MuteAll, bosMute)));
+                        _mixerPageClient.ClientManager.Mediator.NotifyColleagues(Messages.MuteAll, newGlobalMute)));
             }
             catch (Exception ex)
             {

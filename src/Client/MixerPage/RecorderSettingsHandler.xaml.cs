@@ -250,7 +250,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                 {
                     // Only the lowest bit counts: odd values mean muted, even values mean unmuted.
-                    var mute = ((((RegistryMonitor<int>.RegistryValueEventArgs)e).valueAfter % 2) == 1) ? true : false;
+                    var mute = (((RegistryMonitor<int>.RegistryValueEventArgs)e).valueAfter % 2) == 1;
                     _mixerPageClient.ClientManager.Mediator.NotifyColleagues(Messages.SetGlobalMuteCaptureStatus, mute);
                     SmartAudioLog.Log("SmartAudio.AlreTra.Client.MixerPage.EndpointSettingsHandler.OnCaptureMuteRegistryKeyChanged", Severity.Debug, "Hardware capture mute button was pushed by user -> mute=" + mute);
                 }));
@@ -272,7 +272,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
                 // off the UI thread.
                 bool readData = RegistryUtils.ReadInt32(RegistryHive.LocalMachine, GlobalDefinitions.AppMixerKey, GlobalDefinitions.GlobalMuteStatusCaptureRegValue, ref globalmute);
 
-                bool newGlobalMute = (((((RegistryMonitor<int>.RegistryValueEventArgs)e).valueAfter) % 2) == 1) ? true : false;
+                bool newGlobalMute = (((RegistryMonitor<int>.RegistryValueEventArgs)e).valueAfter % 2) == 1;
 
                 if (readData && newGlobalMute != Convert.ToBoolean(globalmute))
                 {
