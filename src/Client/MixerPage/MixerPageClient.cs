@@ -12,7 +12,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
 		/// The three delegates are set by the page handlers; until then they are null and calls on
 		/// them must be guarded.
 		/// </summary>
-		public delegate void UpdateRecordingEndPoints(bool isDisabled);
+		public delegate void UpdateRecordingEndPoints(bool sspFound);
 		public UpdateRecordingEndPoints RecordingExperienceEndpoints;
 
 		public delegate void UpdateListeningEndPoints(bool isDisabled);

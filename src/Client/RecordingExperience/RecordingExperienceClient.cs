@@ -103,12 +103,12 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
         }
 
         /// <summary>
-        /// The argument is inverted: passing true (SSP not found) marks the recording endpoints as
+        /// Passing true (an SSP capture endpoint was found) marks the recording endpoints as
         /// enabled.
         /// </summary>
-        public void AreRecordingEndPointsDisabled(bool sspNotFound)
+        public void AreRecordingEndPointsDisabled(bool sspFound)
         {
-            RecordingEndpointsDisabled = !sspNotFound;
+            RecordingEndpointsDisabled = !sspFound;
         }
 
         public bool RecordingEndpointsDisabled
