@@ -27,7 +27,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
         /// Static, so every instance shares it. It records whether the most recent default or comm
         /// click came from a render or a capture endpoint.
         /// </summary>
-        private static bool _isSameEndpointType = false;
+        private static bool _lastClickedIsRender = false;
         public static readonly DependencyProperty SetCommAsCheckedProperty = DependencyProperty.Register("SetCommAsChecked", typeof(bool), typeof(EndpointSettingsI2CHandler), new PropertyMetadata(false));
         private bool _isRenderEndpoint;
 
@@ -256,7 +256,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
             // The clicked handler marks itself exempt and records its endpoint type before
             // broadcasting. Then, when the broadcast reaches it, it keeps its check.
             _isExempt = true;
-            _isSameEndpointType = _isRenderEndpoint;
+            _lastClickedIsRender = _isRenderEndpoint;
             SetDefaultAsChecked = true;
             _mixerPageClient._clientManager.Mediator.NotifyColleagues(Messages.EndpointDefaultCheckBoxDisable, null);
             // The device's default is changed only after the other checkboxes have been cleared.
@@ -267,7 +267,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
         {
             // Exempt, or the other endpoint type: keep the check and clear the exemption. Only
             // handlers of the same type are unchecked.
-            if (_isExempt || _isSameEndpointType != _isRenderEndpoint)
+            if (_isExempt || _lastClickedIsRender != _isRenderEndpoint)
             {
                 _isExempt = false;
                 return;
@@ -291,7 +291,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
         {
             // Same ordering as the default checkbox, but for the communications default.
             _isExempt = true;
-            _isSameEndpointType = _isRenderEndpoint;
+            _lastClickedIsRender = _isRenderEndpoint;
             SetCommAsChecked = true;
             _mixerPageClient._clientManager.Mediator.NotifyColleagues(Messages.EndpointCommCheckBoxDisable, null);
             AudioEndPointItem.EndPoint.DefaultCommEndPoint = true;
@@ -299,7 +299,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
 
         public void SetCommEndpoint()
         {
-            if (_isExempt || _isSameEndpointType != _isRenderEndpoint)
+            if (_isExempt || _lastClickedIsRender != _isRenderEndpoint)
             {
                 _isExempt = false;
                 return;
