@@ -46,7 +46,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
         }
 
         public ListeningExperienceClient(CxAudioFeatureFactory audioFactory, IClientManager clientManager) : 
-            base("Listening Experience Client", audioFactory)
+            base(AvailableClientModules.ListeningExperienceClient, audioFactory)
         {
             IsRootItem = true;
             _audioFactory = audioFactory.AudioFactory;

@@ -16,7 +16,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience
         private ListeningExperienceClient _listeningExperienceClient;
 
         public ListeningExperienceClientHandler()
-            : base("Listening Experience Page")
+            : base(AvailableHandlers.ListeningExperiencePage)
         {
             try
             {

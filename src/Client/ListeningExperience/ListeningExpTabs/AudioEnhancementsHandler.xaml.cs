@@ -16,7 +16,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
         private ListeningExperienceClient _listeningExperienceClient;
 
         public AudioEnhancementsHandler()
-            : base("Listening Experience Page")
+            : base(AvailableHandlers.ListeningExperiencePage)
         {
             try
             {

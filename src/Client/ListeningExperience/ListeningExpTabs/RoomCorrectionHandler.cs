@@ -26,7 +26,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
 
 		private ListeningExperienceClient _listeningExperienceClient;
 		public RoomCorrectionHandler()
-			: base("Listening Experience Page")
+			: base(AvailableHandlers.ListeningExperiencePage)
 		{
 			try
 			{

@@ -39,7 +39,7 @@ namespace SmartAudio.AlreTra.Client.ListeningExperience.ListeningExpTabs
         /// without its display name.
         /// </summary>
         public SpeakerConfigurationHandler()
-            : base("Listening Experience Page")
+            : base(AvailableHandlers.ListeningExperiencePage)
         {
             // InitializeComponent must run before any named control is used.
             try
