@@ -32,7 +32,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
 		}
 
 		public MixerPageClient(CxAudioFeatureFactory audioFactory)
-			: base("Mixer Page Client", audioFactory)
+			: base(AvailableClientModules.AudioMixerPageClient, audioFactory)
 		{
 			_audioFactory = audioFactory.AudioFactory;
 			IsRootItem = true;
@@ -43,7 +43,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
 		{
 			get
 			{
-				return "Mixer Page";
+				return AvailableHandlers.MixerPage;
 			}
 		}
 		public MixerSettings MixerSettings { get { return AudioFeatureFactory.MixerSettings; } }

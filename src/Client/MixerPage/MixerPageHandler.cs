@@ -25,7 +25,7 @@ namespace SmartAudio.AlreTra.Client.MixerPage
         /// incomplete visual tree.
         /// </summary>
         public MixerPageHandler()
-            : base("Mixer Page")
+            : base(AvailableHandlers.MixerPage)
         {
             try
             {

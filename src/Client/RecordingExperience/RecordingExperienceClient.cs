@@ -53,7 +53,7 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
         }
 
         public RecordingExperienceClient(CxAudioFeatureFactory audioFactory)
-            : base("Recording Experience Client", audioFactory)
+            : base(AvailableClientModules.RecordingExperienceClient, audioFactory)
         {
             IsRootItem = true;
             _audioFactory = audioFactory.AudioFactory;

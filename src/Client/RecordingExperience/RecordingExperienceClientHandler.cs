@@ -59,7 +59,7 @@ namespace SmartAudio.AlreTra.Client.RecordingExperience
         }
 
         public RecordingExperienceClientHandler()
-            : base("Recording Experience Page")
+            : base(AvailableHandlers.RecordingExperiencePage)
         {
             try
             {
